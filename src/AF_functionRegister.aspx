@@ -1,4 +1,4 @@
-<%@ Page MasterPageFile="app-frame.master" Language="C#" AutoEventWireup="true" CodeFile="AF_functionRegister.aspx.cs" Inherits="app_frame_function_register" EnableEventValidation="false" %>
+<%@ Page MasterPageFile="app-frame.master" Language="C#" AutoEventWireup="true" Inherits="app_frame_function_register" EnableEventValidation="false" %>
 <asp:Content ID="Content3" ContentPlaceHolderID="ContentPlaceHolder3" Runat="Server">
     <style type="text/css">
         body
