@@ -113,9 +113,9 @@ public partial class app_frame_Default2 : System.Web.UI.Page
                 "(Select section_name from  sy_pg_ctr where D.af_row_id =page_id and control_id = H.attrib_id) as dd_section_name," +
                 "(Select is_search from  sy_pg_ctr where D.af_row_id =page_id and control_id = H.attrib_id) as cb_is_search," +
                 "(Select control_seq from  sy_pg_ctr where D.af_row_id =page_id and control_id = H.attrib_id) as txt_seq," +
-                "isnull((Select (case When len(page_id) > 0 then list_flag else 'false' end)" +
+                "coalesce((Select (case When len(page_id) > 0 then list_flag else 'false' end)" +
                  "  from  sy_pgs_srh where D.page_id=page_id and H.attrib_id = search_attrib_id  and A.af_row_id = pageset_id),'False') as [cb_list] ," +
-                "isnull((Select (case When len(page_id) > 0 then quick_search else 'false' end)" +
+                "coalesce((Select (case When len(page_id) > 0 then quick_search else 'false' end)" +
                  "  from  sy_pgs_srh where D.page_id=page_id and H.attrib_id = search_attrib_id  and A.af_row_id = pageset_id),'False') as [cb_filter] " +
                 "from " +
                 " sy_pgs A" +

@@ -72,7 +72,7 @@ public partial class app_frame_Default2 : System.Web.UI.Page, System.Web.Session
 
 
         //to remove side bar
-        pagewizard.DisplaySideBar = false;
+        if (pagewizard.DisplaySideBar) pagewizard.DisplaySideBar = false;
 
         if (Request.QueryString["PK"] != null)
         {

@@ -1,0 +1,92 @@
+using System;
+using System.Configuration;
+using System.Data;
+using System.Web;
+using System.Web.UI;
+using System.Web.UI.HtmlControls;
+using System.Web.UI.WebControls;
+
+/// <summary>
+/// The start page (security.SessionExpiryURL): checks a user of sy_usr, fills the session
+/// (userid, user_afrowid, roleid, Theme) and opens the grid of the role's first menu entry.
+/// </summary>
+public class Login : System.Web.UI.Page
+{
+    protected HtmlForm Form1;
+    protected Label lblMessage;
+    protected TextBox txtUserId;
+    protected TextBox txtPassword;
+    protected Button btnLogin;
+
+    protected void Page_PreInit(object sender, EventArgs e)
+    {
+        Theme = Session["Theme"].ToString();
+        Title = "MaxBlox";
+    }
+
+    protected void Page_Load(object sender, EventArgs e)
+    {
+        if (!IsPostBack && Request.QueryString["logout"] == "1")
+        {
+            Session.Abandon();
+            Response.Redirect("Login.aspx");
+        }
+    }
+
+    #region login
+    protected void btnLogin_Click(object sender, EventArgs e)
+    {
+        string url = "";
+        try
+        {
+            HDDatabase hddb = new HDDatabase();
+            DataTable dt = hddb.GetDataTable("select af_row_id, user_id, user_password, role_id from sy_usr where user_id = '" +
+                txtUserId.Text.Trim().Replace("'", "''") + "'");
+            // the password is compared here, case and all (the database compares without case)
+            DataRow user = null;
+            foreach (DataRow dr in dt.Rows)
+            {
+                if (dr["user_password"].ToString() == txtPassword.Text)
+                    user = dr;
+            }
+            if (user == null)
+            {
+                lblMessage.Text = wrapItAsMessage("<img src=\"Images/error.gif\" alt=\"\" />&nbsp;Invalid user ID or password.", true);
+                return;
+            }
+            Session["userid"] = user["user_id"].ToString();
+            Session["user_afrowid"] = user["af_row_id"].ToString();
+            Session["roleid"] = user["role_id"].ToString();
+            Session["Theme"] = ConfigurationManager.AppSettings["Theme"] ?? "";
+
+            // the role's first menu entry
+            DataTable dtMenu = hddb.GetDataTable("select sy_mnu.menu_id, sy_mnu.pageset_id from sy_mnu " +
+                "inner join sy_rol_acc on sy_rol_acc.menu_id = sy_mnu.menu_id " +
+                "where sy_rol_acc.role_id = '" + Session["roleid"].ToString().Replace("'", "''") + "' and sy_rol_acc.is_accessible = 1 " +
+                "and sy_mnu.is_active = 1 order by sy_mnu.menu_seq");
+            hddb = null;
+            if (dtMenu.Rows.Count == 0)
+            {
+                lblMessage.Text = wrapItAsMessage("<img src=\"Images/info.gif\" alt=\"\" />&nbsp;No menu is open to your role.", true);
+                return;
+            }
+            url = "DisplayGrid.aspx?mn=" + HttpUtility.UrlEncode(dtMenu.Rows[0]["menu_id"].ToString()) +
+                "&pgs_id=" + HttpUtility.UrlEncode(dtMenu.Rows[0]["pageset_id"].ToString());
+        }
+        catch (Exception err)
+        {
+            LogWriter.WriteLog("Error in Login.aspx:btnLogin_Click: " + err.Message);
+            lblMessage.Text = wrapItAsMessage("<img src=\"Images/error.gif\" alt=\"\" />&nbsp;Login failed: " + HttpUtility.HtmlEncode(err.Message), true);
+            return;
+        }
+        Response.Redirect(url);
+    }
+    #endregion
+
+    #region message
+    private string wrapItAsMessage(string msg, bool isError)
+    {
+        return "<div class=\"" + (isError ? "mbErrorMessage" : "mbMessage") + "\">" + msg + "</div>";
+    }
+    #endregion
+}

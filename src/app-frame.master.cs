@@ -1,0 +1,59 @@
+using System;
+using System.Data;
+using System.Text;
+using System.Web;
+using System.Web.UI;
+using System.Web.UI.HtmlControls;
+using System.Web.UI.WebControls;
+
+/// <summary>
+/// The site's master page: the form every page posts (Form1), the content place holder (ContentPlaceHolder3),
+/// the menu of the session's role and the signed-in user with a logout link.
+/// </summary>
+public class app_frame_master : MasterPage
+{
+    protected HtmlForm Form1;
+    protected ContentPlaceHolder ContentPlaceHolder3;
+    protected Literal litMenu;
+    protected Literal litUser;
+
+    protected void Page_Load(object sender, EventArgs e)
+    {
+        if (Session["roleid"] == null || Session["userid"] == null)
+            return;
+        litUser.Text = HttpUtility.HtmlEncode(Session["userid"].ToString()) +
+            "&nbsp;|&nbsp;<a href=\"Login.aspx?logout=1\">Logout</a>";
+        litMenu.Text = getMenuHtml(Session["roleid"].ToString(), Request.QueryString["mn"]);
+    }
+
+    #region menu
+    /// <summary>The active menu entries the role may open, as links to their grids.</summary>
+    private string getMenuHtml(string roleId, string currentMenu)
+    {
+        StringBuilder sb = new StringBuilder();
+        try
+        {
+            HDDatabase hddb = new HDDatabase();
+            DataTable dt = hddb.GetDataTable("select sy_mnu.menu_id, sy_mnu.menu_name, sy_mnu.pageset_id from sy_mnu " +
+                "inner join sy_rol_acc on sy_rol_acc.menu_id = sy_mnu.menu_id " +
+                "where sy_rol_acc.role_id = '" + roleId.Replace("'", "''") + "' and sy_rol_acc.is_accessible = 1 " +
+                "and sy_mnu.is_active = 1 order by sy_mnu.menu_seq");
+            hddb = null;
+            sb.Append("<ul>");
+            foreach (DataRow dr in dt.Rows)
+            {
+                string menuId = dr["menu_id"].ToString();
+                sb.Append("<li" + (menuId == currentMenu ? " class=\"mbMenuCurrent\"" : "") + "><a href=\"DisplayGrid.aspx?mn=" +
+                    HttpUtility.UrlEncode(menuId) + "&amp;pgs_id=" + HttpUtility.UrlEncode(dr["pageset_id"].ToString()) + "\">" +
+                    HttpUtility.HtmlEncode(dr["menu_name"].ToString()) + "</a></li>");
+            }
+            sb.Append("</ul>");
+        }
+        catch (Exception err)
+        {
+            LogWriter.WriteLog("Error in app-frame.master:getMenuHtml: " + err.Message);
+        }
+        return sb.ToString();
+    }
+    #endregion
+}
