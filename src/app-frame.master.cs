@@ -26,6 +26,13 @@ public class app_frame_master : MasterPage
         litMenu.Text = getMenuHtml(Session["roleid"].ToString(), Request.QueryString["mn"]);
     }
 
+    // Mono's writer puts the indentation of a text area's tag in front of its text, which the browser keeps as
+    // part of the value (and posts back): the pages are written without indentation
+    protected override void Render(HtmlTextWriter writer)
+    {
+        base.Render(new HtmlTextWriter(writer.InnerWriter, ""));
+    }
+
     #region menu
     /// <summary>The active menu entries the role may open, as links to their grids.</summary>
     private string getMenuHtml(string roleId, string currentMenu)

@@ -18,9 +18,16 @@ namespace MaxBlox.Tests
     #region helpers
     internal static class Sql
     {
+        private static string connectionString;
+
         private static string ConnectionString
         {
-            get { return ConfigurationManager.ConnectionStrings["MaxBlox"].ConnectionString; }
+            get
+            {
+                if (connectionString == null)
+                    connectionString = ConfigurationManager.ConnectionStrings["MaxBlox"].ConnectionString;
+                return connectionString;
+            }
         }
 
         public static string Scalar(string sql)
@@ -42,6 +49,20 @@ namespace MaxBlox.Tests
                 con.Open();
                 cmd.ExecuteNonQuery();
             }
+        }
+    }
+
+    // Under Mono, once System.Web starts (a Page, a request context) ConfigurationManager reads a site's
+    // configuration, no longer this assembly's: the connection string is read before that (HDDatabase and
+    // Sql keep it).
+    [SetUpFixture]
+    public class ReadConfiguration
+    {
+        [OneTimeSetUp]
+        public void ReadConnectionString()
+        {
+            Sql.Scalar("select 1");
+            new HDDatabase().GetColumnValue("select 1");
         }
     }
 
@@ -349,7 +370,7 @@ namespace MaxBlox.Tests
             input.Tables["p_pg_ctr"].Rows[1]["control_seq"] = "abc";
             Master master = new Master();
             Assert.IsFalse(master.ProcessOperation(pageInfo, input, "INSERT"));
-            Assert.AreNotEqual("", master.ErrorMessage);
+            StringAssert.Contains("control_seq", master.ErrorMessage);   // the database's message
             Assert.AreEqual("0", Sql.Scalar("select count(*) from sy_pg where af_row_id = '" + pageKey + "'"));
             Assert.AreEqual("0", Sql.Scalar("select count(*) from sy_pg_ctr where page_id = '" + pageKey + "'"));
         }

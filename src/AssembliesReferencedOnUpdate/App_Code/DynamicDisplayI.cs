@@ -42,6 +42,9 @@ public class DynamicDisplayI
         {
             if (c is WebControl && (c is TextBox || c is CheckBox || c is ListControl || c is IButtonControl || c is FileUpload))
                 ((WebControl)c).Enabled = false;
+            // Mono renders a disabled list with the class aspNetDisabled only
+            if (c is ListControl)
+                ((ListControl)c).Attributes["disabled"] = "disabled";
             else if (c is HtmlInputHidden)
             {
                 // hidden fields carry the page's state, they are no input

@@ -12,12 +12,19 @@ using MySqlConnector;
 public class HDDatabase
 {
     #region connection
+    // read once: the configuration doesn't change while the application runs
+    private static string connectionString;
+
     private MySqlConnection OpenConnection()
     {
-        ConnectionStringSettings setting = ConfigurationManager.ConnectionStrings["MaxBlox"];
-        if (setting == null)
-            throw new ConfigurationErrorsException("Connection string 'MaxBlox' is missing.");
-        MySqlConnection con = new MySqlConnection(setting.ConnectionString);
+        if (connectionString == null)
+        {
+            ConnectionStringSettings setting = ConfigurationManager.ConnectionStrings["MaxBlox"];
+            if (setting == null)
+                throw new ConfigurationErrorsException("Connection string 'MaxBlox' is missing.");
+            connectionString = setting.ConnectionString;
+        }
+        MySqlConnection con = new MySqlConnection(connectionString);
         con.Open();
         return con;
     }

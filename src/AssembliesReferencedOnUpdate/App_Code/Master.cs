@@ -195,7 +195,8 @@ public class Master
 
     /// <summary>
     /// An input value as the table's column wants it: flags 'True'/'False' as 1/0, numbers and dates parsed,
-    /// an empty value of a non-text column as NULL.
+    /// an empty value of a non-text column as NULL. A value that doesn't convert goes as it is, for the
+    /// database to judge.
     /// </summary>
     private static object ToDbValue(object value, string column, DataTable dbTable)
     {
@@ -216,17 +217,21 @@ public class Master
                 return true;
             if (v == "false" || v == "0")
                 return false;
-            throw new FormatException("'" + text + "' is not a flag (" + column + ").");
+            return text;
         }
-        if (type == typeof(DateTime))
-            return DateTime.Parse(text, CultureInfo.CurrentCulture);
         try
         {
+            if (type == typeof(DateTime))
+                return DateTime.Parse(text, CultureInfo.CurrentCulture);
             return Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
         }
-        catch (Exception)
+        catch (FormatException)
         {
-            throw new FormatException("'" + text + "' is not a valid value for " + column + ".");
+            return text;
+        }
+        catch (OverflowException)
+        {
+            return text;
         }
     }
     #endregion

@@ -4,6 +4,7 @@ using System.Text;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.HtmlControls;
+using System.Web.UI.WebControls;
 
 /// <summary>
 /// Pieces of HTML the pages share.
@@ -44,18 +45,19 @@ public class PageCommonFunctions
         html.Append("  if (t) t.value = sel.options[sel.selectedIndex].text;\n");
         html.Append("}\n");
         html.Append("</script>");
-        // no name: the list itself is not posted
-        html.Append("<select id=\"search_" + HttpUtility.HtmlAttributeEncode(field) + "\" class=\"controlfont\" title=\"Search\"");
-        html.Append(" onchange=\"mbSearchPick(this, '" + HttpUtility.HtmlAttributeEncode(HttpUtility.JavaScriptStringEncode(hiddenId)) +
-            "', '" + HttpUtility.HtmlAttributeEncode(HttpUtility.JavaScriptStringEncode(textId)) + "');\">");
-        html.Append("<option value=\"\">-- Search --</option>");
-        foreach (DataRow dr in dt.Rows)
-        {
-            html.Append("<option value=\"" + HttpUtility.HtmlAttributeEncode(dr["val"].ToString()) + "\">" +
-                HttpUtility.HtmlEncode(dr["fld"].ToString()) + "</option>");
-        }
-        html.Append("</select>");
         cell.Controls.Add(new LiteralControl(html.ToString()));
+        // a control of the page (view mode disables it with the others); no view state, it is built on every request
+        HtmlSelect list = new HtmlSelect();
+        list.ID = "search_" + field;
+        list.EnableViewState = false;
+        list.Attributes["class"] = "controlfont";
+        list.Attributes["title"] = "Search";
+        list.Attributes["onchange"] = "mbSearchPick(this, '" + HttpUtility.JavaScriptStringEncode(hiddenId) + "', '" +
+            HttpUtility.JavaScriptStringEncode(textId) + "');";
+        list.Items.Add(new ListItem("-- Search --", ""));
+        foreach (DataRow dr in dt.Rows)
+            list.Items.Add(new ListItem(dr["fld"].ToString(), dr["val"].ToString()));
+        cell.Controls.Add(list);
     }
     #endregion
 }

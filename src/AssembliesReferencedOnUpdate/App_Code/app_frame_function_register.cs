@@ -315,7 +315,7 @@ public class app_frame_function_register : System.Web.UI.Page
     #endregion
     private bool SaveData()
     {
-        validateOwnerid();
+        if (!validateOwnerid()) return false;
         bool functionReturnValue = true;
         ScreenReader objScrSave = new ScreenReader();
         dseInputInfo = objScrSave.CaptureData(strPageSetId, frmObj, dsePageInfo, true);
@@ -331,12 +331,12 @@ public class app_frame_function_register : System.Web.UI.Page
         {
             strErrMessage = objRulesSave.ErrorMessage;
         }
-        return saveChildRecordScript(false, dseInputInfo.Tables[0].Rows[0]["af_row_id"].ToString(), ref objScrSave);
+        return functionReturnValue && saveChildRecordScript(false, dseInputInfo.Tables[0].Rows[0]["af_row_id"].ToString(), ref objScrSave);
     }
 
     private bool UpdateData()
     {
-        validateOwnerid();
+        if (!validateOwnerid()) return false;
         bool functionReturnValue = true;
         ScreenReader objScrUpdate = new ScreenReader();
         dseInputInfo = objScrUpdate.CaptureData(strPageSetId, frmObj, dsePageInfo, false);
@@ -351,7 +351,7 @@ public class app_frame_function_register : System.Web.UI.Page
         {
             strErrMessage = objRulesUpdate.ErrorMessage;
         }
-        return saveChildRecordScript(true, p_function_register_af_row_id.Value, ref objScrUpdate);
+        return functionReturnValue && saveChildRecordScript(true, p_function_register_af_row_id.Value, ref objScrUpdate);
     }
 
     private void loadDynamicControls()
@@ -717,7 +717,7 @@ public class app_frame_function_register : System.Web.UI.Page
             }
         }
         contentValue += "</table>";
-        lblDynamicContent.Text = textCode.Trim().Length > 0 ? contentValue : "";
+        lblDynamicContent.Text = textCode.Trim().Length > 0 || contentValue.Contains("No Parameters specified.") ? contentValue : "";
     }
     private void resetValue(ControlCollection cc)
     {
@@ -961,6 +961,7 @@ public class app_frame_function_register : System.Web.UI.Page
             p_function_register_fr_selected_fnExp.SelectedIndex = 0;
             p_function_register_fr_selected_fnExp_SelectedIndexChanged(null, null);
             p_function_register_ft_type.SelectedIndex = 0;
+            p_function_register_ft_type_SelectedIndexChanged(null, null);
             lblDynamicContent.Text = "";
         }
         catch (Exception)
@@ -1035,7 +1036,7 @@ public class app_frame_function_register : System.Web.UI.Page
                 }
             }
         if(!bResult){
-            lbl_message.Text = "<img src=\"Images/error.gif\" alt=\"Error\"></img>&nbsp; Error: Invalid data for Owner :" + HttpUtility.HtmlEncode(txt_p_function_register_owner_id.Text);
+            strErrMessage = "Invalid data for Owner :" + HttpUtility.HtmlEncode(txt_p_function_register_owner_id.Text);
         
         }
         return bResult;
