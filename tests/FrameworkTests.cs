@@ -517,14 +517,16 @@ namespace MaxBlox.Tests
             FakeSession.Start(user1, "r_user");
             string own = filter.QueryForAFAdmin();
             Assert.AreEqual("", filter.QueryForCustodianFilter());
-            Assert.AreEqual(record, Sql.Scalar("select af_row_id from my_function_register where " + own));
+            Assert.AreEqual("1", Sql.Scalar("select count(*) from my_function_register where af_row_id = '" + record + "' and " + own));
+            Assert.AreEqual("0", Sql.Scalar("select count(*) from my_function_register where owner_id <> '" + user1 + "' and " + own));
 
             // a user whose custodian is user1: his rows join in, after "or"
             Sql.Execute("insert into sy_usr (af_row_id, user_id, role_id, custodian_id) values ('" + ward + "', 'ward_" + ward + "', 'r_user', '" + user1 + "')");
             Sql.Execute("update my_function_register set owner_id = '" + ward + "' where af_row_id = '" + record + "'");
+            Assert.AreEqual("0", Sql.Scalar("select count(*) from my_function_register where af_row_id = '" + record + "' and " + own));
             string custodian = filter.QueryForCustodianFilter();
             StringAssert.StartsWith("or", custodian);
-            Assert.AreEqual(record, Sql.Scalar("select af_row_id from my_function_register where (" + own + " " + custodian + ")"));
+            Assert.AreEqual("1", Sql.Scalar("select count(*) from my_function_register where af_row_id = '" + record + "' and (" + own + " " + custodian + ")"));
         }
     }
 

@@ -32,12 +32,13 @@ public class PageCommonFunctions
         html.Append("  function find(id) {\n");
         html.Append("    var e = document.getElementById(id);\n");
         html.Append("    if (e) return e;\n");
-        html.Append("    var all = document.getElementsByTagName('input');\n");
+        // the shortest of the ids ending so: txt_p_function_register_owner_id also ends in _p_function_register_owner_id
+        html.Append("    var all = document.getElementsByTagName('input'), best = null;\n");
         html.Append("    for (var i = 0; i < all.length; i++) {\n");
         html.Append("      var n = all[i].id || '';\n");
-        html.Append("      if (n.length > id.length && n.substr(n.length - id.length - 1) == '_' + id) return all[i];\n");
+        html.Append("      if (n.length > id.length && n.substr(n.length - id.length - 1) == '_' + id && (best == null || n.length < best.id.length)) best = all[i];\n");
         html.Append("    }\n");
-        html.Append("    return null;\n");
+        html.Append("    return best;\n");
         html.Append("  }\n");
         html.Append("  if (sel.selectedIndex < 1) return;\n");
         html.Append("  var h = find(hiddenId), t = find(textId);\n");

@@ -173,7 +173,6 @@ public class ScreenReader
                 long l;
                 return long.TryParse(v, NumberStyles.Integer, CultureInfo.CurrentCulture, out l);
             case "NU":
-            case "DC":
                 decimal d;
                 return decimal.TryParse(v, NumberStyles.Number, CultureInfo.CurrentCulture, out d);
             case "DA":

@@ -112,7 +112,7 @@ public partial class app_frame_Default2 : System.Web.UI.Page
                                     dtrNewRow["attrib_seq"] = z;
 
                                     hdn = (HiddenField)dynamicDisplay.FindControl(frmObj.Controls, li_Variable.Value + "cb_unique" + z);
-                                    dtrNewRow["is_primary"] = hdn.Value;
+                                    dtrNewRow["is_primary"] = (hdn.Value == "" ? "False" : hdn.Value);
 
                                     hdn = (HiddenField)dynamicDisplay.FindControl(frmObj.Controls, li_Variable.Value + "txt_size" + z);
                                     dtrNewRow["attrib_size"] = hdn.Value;
@@ -237,10 +237,10 @@ public partial class app_frame_Default2 : System.Web.UI.Page
                                     dtrNewRow["input_mask_format"] = hdn.Value;
 
                                     hdn = (HiddenField)dynamicDisplay.FindControl(frmObj.Controls, li_Variable.Value + "cb_visible" + z);
-                                    dtrNewRow["control_visible"] = hdn.Value;
+                                    dtrNewRow["control_visible"] = (hdn.Value == "" ? "False" : hdn.Value);
 
                                     hdn = (HiddenField)dynamicDisplay.FindControl(frmObj.Controls, li_Variable.Value + "cb_readonly" + z);
-                                    dtrNewRow["read_only"] = hdn.Value;
+                                    dtrNewRow["read_only"] = (hdn.Value == "" ? "False" : hdn.Value);
 
                                     hdn = (HiddenField)dynamicDisplay.FindControl(frmObj.Controls, li_Variable.Value + "cb_is_section" + z);
                                     dtrNewRow["is_section"] = (hdn.Value == "" ? "False" : hdn.Value);
@@ -249,7 +249,7 @@ public partial class app_frame_Default2 : System.Web.UI.Page
                                     dtrNewRow["section_name"] = hdn.Value;
 
                                     hdn = (HiddenField)dynamicDisplay.FindControl(frmObj.Controls, li_Variable.Value + "cb_is_search" + z);
-                                    dtrNewRow["is_search"] = hdn.Value;
+                                    dtrNewRow["is_search"] = (hdn.Value == "" ? "False" : hdn.Value);
 
                                     hdn = (HiddenField)dynamicDisplay.FindControl(frmObj.Controls, li_Variable.Value + "txt_default" + z);
                                     dtrNewRow["default_value"] = hdn.Value;
