@@ -253,7 +253,6 @@ INSERT INTO sy_pgs_srh (af_row_id, pageset_id, page_id, search_seq, search_attri
 INSERT INTO my_function (af_row_id, fn_name, fn_type, fn_code) VALUES
   ('fn.CurrentDate', 'CurrentDate', 'Expression', 'Date()'),
   ('fn.AddNumbers', 'AddNumbers', 'Function', 'Function AddNumbers(a, b)\n  AddNumbers = a + b\nEnd Function'),
-  ('fn.CurrentYear', 'CurrentYear', 'Function', 'Function CurrentYear()\n  CurrentYear = Year(Date())\nEnd Function'),
   ('fn.TrimValue', 'TrimValue', 'Function', 'Sub TrimValue(x)\n  x = Trim(x)\nEnd Sub');
 INSERT INTO my_function_register (af_row_id, id, fr_name, fr_desc, fr_isValidation, ft_type, fr_selected_fnExp) VALUES
   ('fr.1000', 1000, 'Add two numbers', 'Adds a and b', 1, 'Function', 'AddNumbers'),

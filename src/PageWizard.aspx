@@ -244,9 +244,9 @@ function EnableCategoryDropdown(box) {
                 <tr><td class="Dynamic_PageHeaderRow">Controls</td></tr>
                 <tr><td><table id="tblDynamicGrid" runat="server" width="100%" cellpadding="0" cellspacing="0"></table></td></tr>
                 <tr><td class="Dynamic_PageHeaderRow">Control</td></tr>
-                <tr><td><table id="div_tbl_cont" runat="server" cellpadding="2" cellspacing="0"></table></td></tr>
+                <tr><td><table id="div_tbl_cont" runat="server" cellpadding="2" cellspacing="0" enableviewstate="false"></table></td></tr>
                 <tr><td class="Dynamic_PageHeaderRow">Advanced</td></tr>
-                <tr><td><table id="div_tbl_adv" runat="server" cellpadding="2" cellspacing="0"></table></td></tr>
+                <tr><td><table id="div_tbl_adv" runat="server" cellpadding="2" cellspacing="0" enableviewstate="false"></table></td></tr>
                 <tr>
                     <td>
                         <asp:ImageButton ID="imgbtn_save" runat="server" ImageUrl="Images/AddRecord.gif" AlternateText="Save control"
@@ -323,5 +323,11 @@ function EnableCategoryDropdown(box) {
 <asp:HiddenField ID="ps_mode_category_rowkey" runat="server" />
 <input type="hidden" id="update_page" runat="server" />
 <input type="hidden" id="tot_page" runat="server" />
-<script type="text/javascript">showpageicon();</script>
+<script type="text/javascript">
+    showpageicon();
+    if (pwEl('chkModeValue') != null) {
+        EnableModeDropdown(pwEl('chkModeValue'));
+        EnableCategoryDropdown(pwEl('chkCategoryValue'));
+    }
+</script>
 </asp:Content>

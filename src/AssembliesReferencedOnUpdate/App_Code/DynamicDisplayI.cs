@@ -41,10 +41,12 @@ public class DynamicDisplayI
         foreach (Control c in controls)
         {
             if (c is WebControl && (c is TextBox || c is CheckBox || c is ListControl || c is IButtonControl || c is FileUpload))
+            {
                 ((WebControl)c).Enabled = false;
-            // Mono renders a disabled list with the class aspNetDisabled only
-            if (c is ListControl)
-                ((ListControl)c).Attributes["disabled"] = "disabled";
+                // Mono renders a disabled select with the class aspNetDisabled only
+                if (c is DropDownList || c is ListBox)
+                    ((ListControl)c).Attributes["disabled"] = "disabled";
+            }
             else if (c is HtmlInputHidden)
             {
                 // hidden fields carry the page's state, they are no input

@@ -107,15 +107,15 @@ public partial class app_frame_Default2 : System.Web.UI.Page
                 "(Select input_mask_format from  sy_pg_ctr where D.af_row_id =page_id and control_id = H.attrib_id) as dd_inputmask," +
                 "(Select control_html from  sy_pg_ctr where D.af_row_id =page_id and control_id = H.attrib_id) as dd_typeobject,"+
                 "(Select default_value from  sy_pg_ctr where D.af_row_id =page_id and control_id = H.attrib_id) as txt_default," +
-                "(Select control_visible from  sy_pg_ctr where D.af_row_id =page_id and control_id = H.attrib_id) as cb_visible," +
-                "(Select read_only from  sy_pg_ctr where D.af_row_id =page_id and control_id = H.attrib_id) as cb_readonly," +
-                "(Select is_section from  sy_pg_ctr where D.af_row_id =page_id and control_id = H.attrib_id) as cb_is_section," +
+                "(Select case when control_visible = 1 then 'True' else 'False' end from  sy_pg_ctr where D.af_row_id =page_id and control_id = H.attrib_id) as cb_visible," +
+                "(Select case when read_only = 1 then 'True' else 'False' end from  sy_pg_ctr where D.af_row_id =page_id and control_id = H.attrib_id) as cb_readonly," +
+                "(Select case when is_section = 1 then 'True' else 'False' end from  sy_pg_ctr where D.af_row_id =page_id and control_id = H.attrib_id) as cb_is_section," +
                 "(Select section_name from  sy_pg_ctr where D.af_row_id =page_id and control_id = H.attrib_id) as dd_section_name," +
-                "(Select is_search from  sy_pg_ctr where D.af_row_id =page_id and control_id = H.attrib_id) as cb_is_search," +
+                "(Select case when is_search = 1 then 'True' else 'False' end from  sy_pg_ctr where D.af_row_id =page_id and control_id = H.attrib_id) as cb_is_search," +
                 "(Select control_seq from  sy_pg_ctr where D.af_row_id =page_id and control_id = H.attrib_id) as txt_seq," +
-                "coalesce((Select (case When len(page_id) > 0 then list_flag else 'false' end)" +
+                "coalesce((Select (case When len(page_id) > 0 then (case when list_flag = 1 then 'True' else 'False' end) else 'false' end)" +
                  "  from  sy_pgs_srh where D.page_id=page_id and H.attrib_id = search_attrib_id  and A.af_row_id = pageset_id),'False') as [cb_list] ," +
-                "coalesce((Select (case When len(page_id) > 0 then quick_search else 'false' end)" +
+                "coalesce((Select (case When len(page_id) > 0 then (case when quick_search = 1 then 'True' else 'False' end) else 'false' end)" +
                  "  from  sy_pgs_srh where D.page_id=page_id and H.attrib_id = search_attrib_id  and A.af_row_id = pageset_id),'False') as [cb_filter] " +
                 "from " +
                 " sy_pgs A" +
