@@ -8,7 +8,7 @@ cd "$(dirname "$0")"
 ROOT=$(pwd)
 PORT=${MAXBLOX_PORT:-8080}
 FCGI_PORT=${MAXBLOX_FCGI_PORT:-9001}
-RUN=/tmp/maxblox
+RUN=${MAXBLOX_RUN:-/tmp/maxblox}
 mkdir -p $RUN
 
 # MariaDB, in SQL Server flavour (design: MSSQL mode plus strict)

@@ -1,6 +1,6 @@
 #!/usr/bin/env bash
 # Stops what start.sh started: nginx, fastcgi-mono-server4 and MariaDB (if start.sh started it).
-RUN=/tmp/maxblox
+RUN=${MAXBLOX_RUN:-/tmp/maxblox}
 [ -f $RUN/nginx.pid ] && nginx -c $RUN/nginx.conf -s stop 2>/dev/null
 for p in fcgi mariadb; do
     if [ -f $RUN/$p.pid ]; then

@@ -209,7 +209,7 @@ function EnableCategoryDropdown(box) {
                 <tr>
                     <td class="pwLabel"><span class="controllabelfont">Icon</span></td>
                     <td><asp:DropDownList ID="ddpageicon" runat="server" CssClass="controlfont" Width="250"></asp:DropDownList>
-                        <img id="pwPageIcon" src="" alt="" style="display: none; vertical-align: middle;" /></td>
+                        <img id="pwPageIcon" src="" alt="" width="24" height="24" style="display: none; vertical-align: middle;" /></td>
                 </tr>
                 <tr>
                     <td class="pwLabel"><span class="controllabelfont">Tooltip</span></td>
