@@ -29,7 +29,8 @@ mkdir -p src/App_Data
 
 # fastcgi-mono-server4 serving src/
 if [ ! -f $RUN/fcgi.pid ] || ! kill -0 "$(cat $RUN/fcgi.pid)" 2>/dev/null; then
-    setsid fastcgi-mono-server4 --applications=/:$ROOT/src --socket=tcp:127.0.0.1:$FCGI_PORT \
+    mkdir -p $RUN/tmp   # Mono's compile folder, one per instance
+    TMPDIR=$RUN/tmp setsid fastcgi-mono-server4 --applications=/:$ROOT/src --socket=tcp:127.0.0.1:$FCGI_PORT \
         >$RUN/fcgi.log 2>&1 < /dev/null &
     echo $! > $RUN/fcgi.pid
 fi

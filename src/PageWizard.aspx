@@ -147,12 +147,23 @@ function showpageicon() {
         img.src = list.value;
 }
 
-// steps 2 and 3: a row more, or row i less (the buttons then post back)
+// steps 2 and 3: a row more, or row i less (the buttons then post back). The fields of the row removed are not
+// posted: the server builds the grid again without that row, and would give the next row the values posted for it.
+function pwLeaveOut(button) {
+    var row = pwEl(button);
+    while (row != null && row.tagName != 'TR')
+        row = row.parentNode;
+    var fields = (row == null) ? [] : row.getElementsByTagName('*');
+    for (var k = 0; k < fields.length; k++)
+        if (/^(INPUT|SELECT|TEXTAREA)$/.test(fields[k].tagName) && fields[k].type != 'image')
+            fields[k].disabled = true;
+}
 function AddChildRowValue(page) {
     pwPut('_sys' + page + '_ChildDelCount', '0');
     pwPut('_sys' + page + '_ChildRowCount', pwNum('_sys' + page + '_ChildRowCount') + 1);
 }
 function RemoveChildRow(page, i) {
+    pwLeaveOut(page + '_' + i);
     pwPut('_sys' + page + '_ChildDelCount', i);
     pwPut('_sys' + page + '_ChildRowCount', pwNum('_sys' + page + '_ChildRowCount') - 1);
 }
@@ -161,6 +172,7 @@ function AddEventRowValue(page) {
     pwPut('_sys' + page + '_EventRowCount', pwNum('_sys' + page + '_EventRowCount') + 1);
 }
 function RemoveEventRow(page, i) {
+    pwLeaveOut(page + '_Event' + i);
     pwPut('_sys' + page + '_EventDelCount', i);
     pwPut('_sys' + page + '_EventRowCount', pwNum('_sys' + page + '_EventRowCount') - 1);
 }

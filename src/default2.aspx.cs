@@ -65,6 +65,7 @@ public partial class app_frame_Default2 : System.Web.UI.Page
                 {
                     if (row["field_type"].ToString() == "GROUPING")
                     {
+                        hdnCategoryField.Value = row["modefieldsrowid"].ToString();
                         hdnCategoryFieldValue.Value = row["field"].ToString();
                         ddlCategoryField.Enabled = true;
                     }

@@ -63,7 +63,7 @@ public class Master
                 if (isUpdate)
                 {
                     existing = ExistingKeys(db, table, dt);
-                    DeleteRemovedRows(commands, pageRow, pageKeys, input, table, dt);
+                    DeleteRemovedRows(commands, db, page, pageRow, pageKeys, input, table, dt);
                 }
                 foreach (DataRow dr in dt.Rows)
                 {
@@ -98,8 +98,9 @@ public class Master
         return keys;
     }
 
-    // A detail page: delete the rows of the same master record(s) that the input no longer holds
-    private void DeleteRemovedRows(ArrayList commands, DataRow pageRow, DataTable pageKeys, DataSet input, string table, DataTable dt)
+    // A detail page: delete the rows of the same master record(s) that the input no longer holds, and the rows
+    // of master records that the update itself deletes (a page set's removed mode takes its fields with it)
+    private void DeleteRemovedRows(ArrayList commands, HDDatabase db, DataTable page, DataRow pageRow, DataTable pageKeys, DataSet input, string table, DataTable dt)
     {
         if (pageKeys == null)
             return;
@@ -114,7 +115,11 @@ public class Master
             // the master records: the master page's input rows, else the ones the detail rows name
             string masters = "";
             if (input.Tables.Contains(masterPage) && input.Tables[masterPage].Columns.Contains(masterColumn))
+            {
                 masters = KeyList(input.Tables[masterPage], masterColumn);
+                string dropped = RecordsOfMasters(db, page, pageKeys, input, masterPage, masterColumn);
+                masters += (masters == "" || dropped == "" ? "" : ",") + dropped;
+            }
             else if (dt.Columns.Contains(tieColumn))
                 masters = KeyList(dt, tieColumn);
             if (masters == "")
@@ -124,6 +129,28 @@ public class Master
             commands.Add(new SqlCommand("delete from [" + table + "] where [" + tieColumn + "] in (" + masters + ")" +
                 (kept == "" ? "" : " and af_row_id not in (" + kept + ")")));
         }
+    }
+
+    // A master page that is itself a detail page: its records (as the table holds them before this update)
+    // under the master records of the input, so that the ones the update deletes are known
+    private static string RecordsOfMasters(HDDatabase db, DataTable page, DataTable pageKeys, DataSet input, string masterPage, string masterColumn)
+    {
+        string list = "";
+        foreach (DataRow master in page.Select("page_id = '" + masterPage.Replace("'", "''") + "'"))
+        {
+            foreach (DataRow key in pageKeys.Select("page_id = '" + master["af_row_id"].ToString().Replace("'", "''") + "'"))
+            {
+                string upper = key["master_page_id"].ToString();
+                if (key["key_column"].ToString() == "" || !input.Tables.Contains(upper) || !input.Tables[upper].Columns.Contains(key["master_column"].ToString()))
+                    continue;
+                string uppers = KeyList(input.Tables[upper], key["master_column"].ToString());
+                if (uppers == "")
+                    continue;
+                string records = KeyList(db.GetDataTable("select [" + masterColumn + "] from [" + master["page_table_name"].ToString() + "] where [" + key["key_column"].ToString() + "] in (" + uppers + ")"), masterColumn);
+                list += (list == "" || records == "" ? "" : ",") + records;
+            }
+        }
+        return list;
     }
 
     // 'a','b',... of the distinct non-empty values of a column

@@ -63,7 +63,7 @@ public partial class app_frame_Default2 : System.Web.UI.Page, System.Web.Session
         {
             foreach (DataTable dtInput in dseInputInfo.Tables)
             {
-                if (dtInput.TableName != "p_dobj" && dtInput.TableName != "p_pg" && dtInput.TableName != "p_pgs")
+                if (dtInput.TableName != "p_dobj" && dtInput.TableName != "p_pg" && dtInput.TableName != "p_pgs" && dtInput.TableName != "p_pgs_mode")
                 {
                     foreach (DataRow dr in dtInput.Rows)
                     {

@@ -207,6 +207,7 @@ public partial class app_frame_Default2 : System.Web.UI.Page, System.Web.Session
                     ddtemp.SelectedValue = database.GetColumnValue("Select sy_pg.page_view from sy_pg inner join sy_pgs_mem on sy_pg.page_id = sy_pgs_mem.page_id " +
                                                                     "where sy_pgs_mem.pageset_id  = '" + Request.QueryString["PK"].ToString().Replace("'", "''") + "'");
                     ddpageicon.SelectedValue = database.GetColumnValue("Select sy_pg.page_icon from sy_pg inner join sy_pgs_mem on sy_pg.page_id = sy_pgs_mem.page_id where sy_pgs_mem.pageset_id  = '" + Request.QueryString["PK"].ToString().Replace("'", "''") + "'");
+                    txt_page_tooltip.Text = HttpUtility.HtmlDecode(database.GetColumnValue("Select sy_pg.page_desc from sy_pg inner join sy_pgs_mem on sy_pg.page_id = sy_pgs_mem.page_id where sy_pgs_mem.pageset_id  = '" + Request.QueryString["PK"].ToString().Replace("'", "''") + "'"));
                     
                     GetNextStepValues();
 

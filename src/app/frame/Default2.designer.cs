@@ -5,7 +5,7 @@ using System.Web.UI.WebControls;
 /// The controls of PageWizard.aspx that the code of app_frame_Default2 uses by name (the page is precompiled:
 /// each control of the markup reaches the class through the protected field of its ID).
 /// Controls the code only finds with FindControl (tot_page, update_page, div_tbl_cont, div_tbl_adv,
-/// tblDynamicGrid, tblDynamicChild, tblDynamicEvent, hdnCategoryField) need no field.
+/// tblDynamicGrid, tblDynamicChild, tblDynamicEvent) need no field.
 /// </summary>
 public partial class app_frame_Default2
 {
@@ -46,6 +46,7 @@ public partial class app_frame_Default2
     protected HiddenField hdnChildField;
     protected HiddenField hdnParentFieldValue;
     protected HiddenField hdnChildFieldValue;
+    protected HiddenField hdnCategoryField;
     protected HiddenField hdnCategoryFieldValue;
 
     // the pages of the set and the keys of the records the wizard writes
