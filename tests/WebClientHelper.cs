@@ -35,14 +35,17 @@ namespace MaxBlox.Tests
             return PostBack("", "txtUserId", userId, "txtPassword", password, "btnLogin", "Login");
         }
 
-        /// <summary>Posts the page's form back with __EVENTTARGET = eventTarget and the name/value pairs given.</summary>
+        /// <summary>Posts the page's form back with __EVENTTARGET = eventTarget and the name/value pairs given (a null value: left out).</summary>
         public string PostBack(string eventTarget, params string[] nameValues)
         {
             Dictionary<string, string> fields = FormFields();
             fields["__EVENTTARGET"] = eventTarget;
             fields["__EVENTARGUMENT"] = "";
             for (int i = 0; i + 1 < nameValues.Length; i += 2)
-                fields[nameValues[i]] = nameValues[i + 1];
+                if (nameValues[i + 1] == null)
+                    fields.Remove(nameValues[i]); // not posted, as an unticked box
+                else
+                    fields[nameValues[i]] = nameValues[i + 1];
             StringBuilder body = new StringBuilder();
             foreach (KeyValuePair<string, string> f in fields)
                 body.Append(body.Length > 0 ? "&" : "").Append(HttpUtility.UrlEncode(f.Key)).Append('=').Append(HttpUtility.UrlEncode(f.Value));
