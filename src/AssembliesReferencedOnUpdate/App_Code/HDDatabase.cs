@@ -49,17 +49,12 @@ public class HDDatabase
         try
         {
             DataSet ds = new DataSet();
-            using (MySqlConnection con = OpenConnection())
-            using (MySqlDataAdapter da = new MySqlDataAdapter(sql, con))
-            {
-                da.Fill(ds);
-            }
+            ds.Tables.Add(GetDataTable(sql));
             return ds;
         }
-        catch (Exception ex)
+        catch (Exception)
         {
-            LogWriter.WriteLog("HDDatabase.GetDataset: " + ex.Message + " SQL: " + sql);
-            return null;
+            return null; // GetDataTable has logged it
         }
     }
 
@@ -113,19 +108,7 @@ public class HDDatabase
     /// <summary>Runs the text and parameters of the command; returns the number of rows affected.</summary>
     public int ExecuteCmdObj(SqlCommand cmd)
     {
-        try
-        {
-            using (MySqlConnection con = OpenConnection())
-            using (MySqlCommand myCmd = ToMySqlCommand(cmd, con, null))
-            {
-                return myCmd.ExecuteNonQuery();
-            }
-        }
-        catch (Exception ex)
-        {
-            LogWriter.WriteLog("HDDatabase.ExecuteCmdObj: " + ex.Message + " SQL: " + cmd.CommandText);
-            throw;
-        }
+        return ExecuteCmdObjs(new ArrayList(new object[] { cmd }));
     }
 
     /// <summary>Runs the commands (SqlCommand) in one transaction: all of them or none.</summary>
