@@ -60,10 +60,7 @@ public class Login : System.Web.UI.Page
             Session["Theme"] = ConfigurationManager.AppSettings["Theme"] ?? "";
 
             // the role's first menu entry
-            DataTable dtMenu = hddb.GetDataTable("select sy_mnu.menu_id, sy_mnu.pageset_id from sy_mnu " +
-                "inner join sy_rol_acc on sy_rol_acc.menu_id = sy_mnu.menu_id " +
-                "where sy_rol_acc.role_id = '" + Session["roleid"].ToString().Replace("'", "''") + "' and sy_rol_acc.is_accessible = 1 " +
-                "and sy_mnu.is_active = 1 order by sy_mnu.menu_seq");
+            DataTable dtMenu = app_frame_master.getMenuRows(Session["roleid"].ToString());
             hddb = null;
             if (dtMenu.Rows.Count == 0)
             {

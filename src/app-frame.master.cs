@@ -34,18 +34,23 @@ public class app_frame_master : MasterPage
     }
 
     #region menu
+    /// <summary>The active menu entries the role may open (menu_id, menu_name, pageset_id), in menu order.</summary>
+    public static DataTable getMenuRows(string roleId)
+    {
+        HDDatabase hddb = new HDDatabase();
+        return hddb.GetDataTable("select sy_mnu.menu_id, sy_mnu.menu_name, sy_mnu.pageset_id from sy_mnu " +
+            "inner join sy_rol_acc on sy_rol_acc.menu_id = sy_mnu.menu_id " +
+            "where sy_rol_acc.role_id = '" + roleId.Replace("'", "''") + "' and sy_rol_acc.is_accessible = 1 " +
+            "and sy_mnu.is_active = 1 order by sy_mnu.menu_seq");
+    }
+
     /// <summary>The active menu entries the role may open, as links to their grids.</summary>
     private string getMenuHtml(string roleId, string currentMenu)
     {
         StringBuilder sb = new StringBuilder();
         try
         {
-            HDDatabase hddb = new HDDatabase();
-            DataTable dt = hddb.GetDataTable("select sy_mnu.menu_id, sy_mnu.menu_name, sy_mnu.pageset_id from sy_mnu " +
-                "inner join sy_rol_acc on sy_rol_acc.menu_id = sy_mnu.menu_id " +
-                "where sy_rol_acc.role_id = '" + roleId.Replace("'", "''") + "' and sy_rol_acc.is_accessible = 1 " +
-                "and sy_mnu.is_active = 1 order by sy_mnu.menu_seq");
-            hddb = null;
+            DataTable dt = getMenuRows(roleId);
             sb.Append("<ul>");
             foreach (DataRow dr in dt.Rows)
             {
