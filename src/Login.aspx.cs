@@ -1,5 +1,4 @@
 using System;
-using System.Configuration;
 using System.Data;
 using System.Web;
 using System.Web.UI;
@@ -8,7 +7,7 @@ using System.Web.UI.WebControls;
 
 /// <summary>
 /// The start page (security.SessionExpiryURL): checks a user of sy_usr, fills the session
-/// (userid, user_afrowid, roleid, Theme) and opens the grid of the role's first menu entry.
+/// (userid, user_afrowid, roleid) and opens the grid of the role's first menu entry.
 /// </summary>
 public class Login : System.Web.UI.Page
 {
@@ -57,7 +56,6 @@ public class Login : System.Web.UI.Page
             Session["userid"] = user["user_id"].ToString();
             Session["user_afrowid"] = user["af_row_id"].ToString();
             Session["roleid"] = user["role_id"].ToString();
-            Session["Theme"] = ConfigurationManager.AppSettings["Theme"] ?? "";
 
             // the role's first menu entry
             DataTable dtMenu = app_frame_master.getMenuRows(Session["roleid"].ToString());

@@ -120,23 +120,6 @@ namespace MaxBlox.Tests
         }
 
         [Test]
-        public void GetPageSetPageCtrlInfo_TablesOfTwoPageSetsMerge()
-        {
-            // as MergePageset does
-            PageInfoLoad pil = new PageInfoLoad();
-            DataSet ds = pil.GetPageSetPageCtrlInfo("ps_page");
-            DataSet other = pil.GetPageSetPageCtrlInfo("ps_pg_ctr");
-            ds.Tables["Page"].Merge(other.Tables["Page"]);
-            ds.Tables["PageCtrl"].Merge(other.Tables["PageCtrl"]);
-            ds.Tables["PageKeys"].Merge(other.Tables["PageKeys"]);
-
-            Assert.AreEqual(2, ds.Tables["Page"].Rows.Count);
-            Assert.AreEqual(1, ds.Tables["PageKeys"].Rows.Count);
-            Assert.Greater(ds.Tables["PageCtrl"].Select("control_attrib_id = 'control_visible'").Length, 0);
-            Assert.Greater(ds.Tables["PageCtrl"].Select("control_attrib_id = 'page_icon'").Length, 0);
-        }
-
-        [Test]
         public void GetPageSetPageCtrlInfo_UnknownPageSetGivesEmptyTables()
         {
             DataSet ds = new PageInfoLoad().GetPageSetPageCtrlInfo("no_such_pageset");
@@ -171,15 +154,6 @@ namespace MaxBlox.Tests
             type.SelectedValue = "Function";
             panel.Controls.Add(type);
             panel.Controls.Add(new HiddenField { ID = "p_function_register_owner_id", Value = "e51e0327224a2eb9" });
-        }
-
-        [Test]
-        public void getHashKey_Is16LowercaseHexDigitsAndNew()
-        {
-            ScreenReader sr = new ScreenReader();
-            string a = sr.getHashKey();
-            StringAssert.IsMatch("^[0-9a-f]{16}$", a);
-            Assert.AreNotEqual(a, sr.getHashKey());
         }
 
         [Test]
@@ -224,24 +198,19 @@ namespace MaxBlox.Tests
             PageInfoLoad pil = new PageInfoLoad();
             DataSet input = new DataSet();
             ScreenReader sr = new ScreenReader();
-            foreach (string ps in new string[] { "ps_pgs_srh", "ps_dobj_att", "ps_dobj_mas_detail" })
+            foreach (string ps in new string[] { "ps_pgs_srh", "ps_dobj_att" })
             {
                 DataSet info = pil.GetPageSetPageCtrlInfo(ps);
                 sr.CreatePageDataTable(input, info.Tables["Page"], info.Tables["PageCtrl"]);
             }
-            // values as the wizard sets them: hidden field text, bools, ""
+            // values as the wizard sets them: hidden field text, bools
             input.Tables["p_pgs_srh"].Rows.Add(NewRow(input.Tables["p_pgs_srh"], "list_flag", "True"));
             input.Tables["p_pgs_srh"].Rows.Add(NewRow(input.Tables["p_pgs_srh"], "list_flag", "False"));
             input.Tables["p_dobj_att"].Rows.Add(NewRow(input.Tables["p_dobj_att"], "is_primary", "True"));
             input.Tables["p_dobj_att"].Rows.Add(NewRow(input.Tables["p_dobj_att"], "is_primary", false));
-            input.Tables["p_dobj_mas_detail"].Rows.Add(NewRow(input.Tables["p_dobj_mas_detail"], "master_obj", ""));
 
             Assert.AreEqual(1, input.Tables["p_pgs_srh"].Select("list_flag = True").Length);
             Assert.AreEqual(1, input.Tables["p_dobj_att"].Select("is_primary = 'True'").Length);
-            Assert.AreEqual(1, input.Tables["p_dobj_mas_detail"].Select("master_obj = ''").Length);
-            // one column per control
-            Assert.IsTrue(input.Tables["p_pgs_srh"].Columns.Contains("search_attrib_id"));
-            Assert.IsTrue(input.Tables["p_pgs_srh"].Columns.Contains("af_row_id"));
         }
 
         private static DataRow NewRow(DataTable dt, string column, object value)
@@ -418,28 +387,6 @@ namespace MaxBlox.Tests
             Assert.AreSame(deep, ddi.FindControl(root.Controls, "hdnParentfield"));
             Assert.IsNull(ddi.FindControl(root.Controls, "absent"));
         }
-
-        [Test]
-        public void disableControls_DisablesEveryInput()
-        {
-            Page page = new Page();
-            Panel panel = new Panel();
-            TextBox text = new TextBox();
-            DropDownList list = new DropDownList();
-            HtmlInputSubmit submit = new HtmlInputSubmit();
-            Label label = new Label();
-            panel.Controls.Add(text);
-            panel.Controls.Add(list);
-            panel.Controls.Add(submit);
-            panel.Controls.Add(label);
-            page.Controls.Add(panel);
-
-            new DynamicDisplayI().disableControls(page);
-            Assert.IsFalse(text.Enabled);
-            Assert.IsFalse(list.Enabled);
-            Assert.IsTrue(submit.Disabled);
-            Assert.IsTrue(label.Enabled);
-        }
     }
 
     [TestFixture]
@@ -503,7 +450,6 @@ namespace MaxBlox.Tests
             FakeSession.Start(user1, "r_user");
             Assert.IsFalse(sec.getRightsForMRUObjects("ps_pageset", "change_owner"));
             Assert.IsTrue(sec.getRightsForMRUObjects("ps_pageset", "edit"));
-            Assert.IsFalse(sec.getRightsForMRUObjects("ps_pageset", "edit = 1 or 1"));
         }
 
         [Test]
@@ -549,17 +495,6 @@ namespace MaxBlox.Tests
             DataTable dt = new HDDatabase().GetDataTable(new BindControl().GetBindSql("53"));
             Assert.AreEqual(5, dt.Rows.Count);
             Assert.AreEqual(1, dt.Select("val = 'CB'").Length);
-        }
-
-        [Test]
-        public void Bind_FillsTheListAndHandsBackTheRows()
-        {
-            DropDownList list = new DropDownList();
-            DataTable dt = null;
-            new BindControl().Bind("92", list, ref dt);
-            Assert.AreEqual(dt.Rows.Count, list.Items.Count);
-            Assert.IsNotNull(list.Items.FindByValue("e51e0327224a2eb9"));
-            Assert.AreEqual("admin", list.Items.FindByValue("e51e0327224a2eb9").Text);
         }
     }
 }

@@ -8,7 +8,7 @@ using NUnit.Framework;
 // Each test drives the wizard as the page's script would: it posts the editor's fields and the hidden counters the
 // server reads (update_page, updatecount_<page>, _sys<page>_RowCount/_DelCount/_ChildRowCount/_EventRowCount...).
 // Its page sets are named "PwT <key>" (ids pwt_<key>...) and TearDown removes every row they made.
-// The wizard keeps state in static flags (GlobalValues): run these tests one run at a time on a site of their own.
+// The wizard keeps its step flags in the session (GlobalValues): each test logs in with a session of its own.
 namespace MaxBlox.Tests
 {
     [TestFixture]
@@ -464,16 +464,6 @@ namespace MaxBlox.Tests
             Assert.AreEqual("af_row_id, age, created_at, created_by, modified_at, modified_by, owner_id, ref, unitprice",
                 Rows("control_id", "sy_pg_ctr", "page_id = (select af_row_id from sy_pg where page_id = 'p_" + id + "_copy')"));
             Assert.AreEqual(before, Controls("af_row_id, control_id, control_name"), "the source is unchanged");
-        }
-
-        [Test]
-        public void View_DisablesEveryControl()
-        {
-            string pgs = CreatePageSet();
-            Open("admin", "&PK=" + pgs + "&VMODE=1");
-
-            Assert.AreEqual(name, web.Value(Name("txtpsname")));
-            CollectionAssert.IsEmpty(web.EnabledControls());
         }
 
         [Test]

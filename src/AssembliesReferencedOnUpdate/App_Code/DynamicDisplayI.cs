@@ -15,8 +15,6 @@ public class DynamicDisplayI
     /// </summary>
     public Control FindControl(ControlCollection controls, string id)
     {
-        if (controls == null || id == null)
-            return null;
         foreach (Control c in controls)
         {
             if (c.ID != null && String.Equals(c.ID, id, StringComparison.OrdinalIgnoreCase))

@@ -18,12 +18,7 @@ public class HDDatabase
     private MySqlConnection OpenConnection()
     {
         if (connectionString == null)
-        {
-            ConnectionStringSettings setting = ConfigurationManager.ConnectionStrings["MaxBlox"];
-            if (setting == null)
-                throw new ConfigurationErrorsException("Connection string 'MaxBlox' is missing.");
-            connectionString = setting.ConnectionString;
-        }
+            connectionString = ConfigurationManager.ConnectionStrings["MaxBlox"].ConnectionString;
         MySqlConnection con = new MySqlConnection(connectionString);
         con.Open();
         return con;
@@ -34,10 +29,7 @@ public class HDDatabase
     {
         MySqlCommand myCmd = new MySqlCommand(cmd.CommandText, con, tran);
         foreach (SqlParameter p in cmd.Parameters)
-        {
-            string name = p.ParameterName.StartsWith("@") ? p.ParameterName : "@" + p.ParameterName;
-            myCmd.Parameters.AddWithValue(name, p.Value ?? DBNull.Value);
-        }
+            myCmd.Parameters.AddWithValue(p.ParameterName, p.Value ?? DBNull.Value);
         return myCmd;
     }
     #endregion

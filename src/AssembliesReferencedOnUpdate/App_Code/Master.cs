@@ -304,7 +304,7 @@ public class Master
             foreach (DataRow ctrl in pageInfo.Tables["PageCtrl"].Select("page_id = '" + pageRow["af_row_id"].ToString().Replace("'", "''") + "'"))
             {
                 string column = ctrl["control_attrib_id"].ToString();
-                if (!record.Columns.Contains(column) || form == null)
+                if (!record.Columns.Contains(column))
                     continue;
                 Control c = ddi.FindControl(form.Controls, pageId + "_" + ctrl["control_id"].ToString());
                 SetControlValue(c, values[column] == DBNull.Value ? "" : values[column].ToString());

@@ -91,7 +91,7 @@ public class ScreenReader
                 string column = ctrl["control_attrib_id"].ToString();
                 if (!dt.Columns.Contains(column))
                     continue;
-                Control c = form == null ? null : ddi.FindControl(form.Controls, pageId + "_" + ctrl["control_id"].ToString());
+                Control c = ddi.FindControl(form.Controls, pageId + "_" + ctrl["control_id"].ToString());
 
                 if (column.ToLower() == "af_row_id")
                 {
@@ -153,12 +153,12 @@ public class ScreenReader
     #endregion
 
     #region data types
-    // "True"/"False" (a checkbox's text), 1/0, on/off
+    // "True"/"False" (a checkbox's text)
     private static bool ToFlag(string value, out bool flag)
     {
         string v = value.Trim().ToLower();
-        flag = (v == "true" || v == "1" || v == "on");
-        return flag || v == "false" || v == "0" || v == "off" || v == "";
+        flag = (v == "true");
+        return flag || v == "false" || v == "";
     }
 
     /// <summary>Whether a form value fits a data type code of bind 54 (an empty value fits every type).</summary>

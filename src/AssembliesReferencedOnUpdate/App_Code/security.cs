@@ -68,8 +68,7 @@ public class security
     private bool HasObjectRight(string objectId, string right)
     {
         string role = SessionValue("roleid");
-        // the right is a column name: letters, digits and _ only
-        if (role == "" || right == null || right == "" || !System.Text.RegularExpressions.Regex.IsMatch(right, "^[A-Za-z_][A-Za-z0-9_]*$"))
+        if (role == "")
             return false;
         HDDatabase db = new HDDatabase();
         return db.GetColumnValue("select count(*) from sy_obj_acc where role_id = '" + role.Replace("'", "''") +

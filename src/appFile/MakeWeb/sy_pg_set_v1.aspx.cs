@@ -345,7 +345,7 @@ public partial class app_frame_Default2 : System.Web.UI.Page
                                         }
                                     }
 
-                                    DDL.SelectedValue = "[" + obj_id.Value + "]" + row[dc2.ColumnName].ToString().Substring(row[dc2.ColumnName].ToString().IndexOf(']') + 1); // the control of this object (a copy reads the source's [object].[control])
+                                    DDL.SelectedValue = "[" + obj_id.Value + "]" + row[dc2.ColumnName].ToString().Substring(row[dc2.ColumnName].ToString().IndexOf(']') + 1);
                                     DDL.Enabled = true;
                                 }
                                 DDL.Width = 250;

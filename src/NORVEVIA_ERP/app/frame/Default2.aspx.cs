@@ -432,7 +432,10 @@ public partial class app_frame_Default2 : System.Web.UI.Page, IRequiresSessionSt
             LoadWizardPageEvents();
             GetPageChildRows();
         }
-        if (e.NextStepIndex == 4) GetPageEventRows(); // leaving the events step: keep what was typed there
+        if (e.NextStepIndex == 4)
+        {
+            GetPageEventRows();
+        }
     }
 
     private bool validateDataType(ref string message)

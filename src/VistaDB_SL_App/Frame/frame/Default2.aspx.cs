@@ -261,15 +261,14 @@ public partial class app_frame_Default2 : System.Web.UI.Page
                                     dseObj.Tables[strrowtype].Rows.Add(dtrNewRow);
                                 }
                             }
-                            if (IsEdit == false || dseObj.Tables[strrowtype].Select("control_id = 'af_row_id'").Length == 0) // on edit/copy too, unless the grid holds them (attributes of the object)
+                            if (IsEdit == false || dseObj.Tables[strrowtype].Select("control_id = 'af_row_id'").Length == 0)
                             {
                                 foreach (DataRow drDefault in dt_default_col.Rows)
                                 {
                                     dtrNewRow = dseObj.Tables[strrowtype].NewRow();
                                     dtrNewRow["control_seq"] = dseObj.Tables[strrowtype].Rows.Count + 1000;
                                     dtrNewRow["page_id"] = pg_rowkey.Value;
-                                    string strDefaultRowId = database.GetColumnValue("sy_pg_ctr", "af_row_id", "page_id = '" + pg_rowkey.Value.Replace("'", "''") + "' and control_id = '" + drDefault["mem_id"].ToString().Replace("'", "''") + "'");
-                                    dtrNewRow["af_row_id"] = (strDefaultRowId == "" ? sr.getHashKey() : strDefaultRowId); // an edited page keeps its rows
+                                    dtrNewRow["af_row_id"] = sr.getHashKey();
                                     dtrNewRow["control_id"] = drDefault["mem_id"].ToString();
                                     dtrNewRow["control_name"] = drDefault["mem_name"].ToString();
                                     dtrNewRow["control_html"] = "TB";
