@@ -242,7 +242,11 @@ namespace MaxBlox.Tests
             Assert.AreEqual("", web.Value(P + "p_function_register_fr_desc"));
             Assert.AreEqual("Expression", web.Value(P + "p_function_register_ft_type"));
             StringAssert.Contains("Available Expressions", web.Html);
-            StringAssert.DoesNotContain("paramTB0", web.Html);
+            StringAssert.DoesNotContain("paramTB", web.Html);
+            StringAssert.DoesNotContain("Parameter Value", web.Html);
+            // the next save of an expression
+            web.PostBack("", P + "p_function_register_fr_name", "Reset " + key, P + "btnSave", "Save");
+            Assert.AreEqual("Expression|CurrentDate", Sql.Scalar("select concat_ws('|', ft_type, fr_selected_fnExp) from my_function_register where fr_name = 'Reset " + key + "'"));
         }
 
         [Test]

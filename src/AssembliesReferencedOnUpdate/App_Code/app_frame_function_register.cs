@@ -734,18 +734,19 @@ public class app_frame_function_register : System.Web.UI.Page
             if (c != null)
                 c.Dispose();
         }
-        for (int i = 1; i < tblParamters.Rows.Count; i++)
+        for (int i = 1; i < tblParamters.Rows.Count + j; i++)
         {
             tblParamters.Rows.RemoveAt(i - j);
             j++;
         }
+        tblParamters.Visible = false;
     }
     protected void p_function_register_fr_selected_fnExp_SelectedIndexChanged(object sender, EventArgs e)
     {
         int j = 0;
         if (p_function_register_ft_type.SelectedValue == "Expression")
         {
-            for (int i = 1; i < tblParamters.Rows.Count; i++)
+            for (int i = 1; i < tblParamters.Rows.Count + j; i++)
             {
                 tblParamters.Rows.RemoveAt(i - j);
                 j++;
