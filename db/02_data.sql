@@ -231,6 +231,12 @@ INSERT INTO sy_pg_ctr (af_row_id, page_id, control_id, control_name, control_att
   SELECT left(md5(concat(c.pg, '.', c.id)), 16), p.pg_row, c.id, c.name, c.id, c.typ, c.html, c.bnd, c.seq, c.def, c.vis
   FROM t_ctr c JOIN t_ps p ON p.pg = c.pg;
 
+-- the attributes of the objects (sy_obj_att.object_id = sy_obj.af_row_id): one per control of the object's page,
+-- as the wizard writes them for an object it makes
+INSERT INTO sy_obj_att (af_row_id, object_id, attrib_id, attrib_name, attrib_data_type, attrib_seq)
+  SELECT left(md5(concat('att.', c.pg, '.', c.id)), 16), left(md5(p.obj), 16), c.id, c.name, c.typ, c.seq
+  FROM t_ctr c JOIN t_ps p ON p.pg = c.pg;
+
 -- detail pages and the master record they belong to (Master.ProcessOperation deletes removed detail rows)
 INSERT INTO sy_pg_key (af_row_id, page_id, key_column, master_page_id, master_column)
   SELECT left(md5(concat('key.', k.pg)), 16), p.pg_row, k.col, k.mpg, 'af_row_id' FROM t_ps p JOIN (
@@ -291,6 +297,7 @@ UPDATE sy_pgs SET owner_id = @admin;
 UPDATE sy_pgs_mem SET owner_id = @admin;
 UPDATE sy_pgs_srh SET owner_id = @admin;
 UPDATE sy_obj SET owner_id = @admin;
+UPDATE sy_obj_att SET owner_id = @admin;
 UPDATE sy_pg SET owner_id = @admin;
 UPDATE sy_pg_ctr SET owner_id = @admin;
 UPDATE sy_pg_key SET owner_id = @admin;

@@ -442,6 +442,30 @@ namespace MaxBlox.Tests
         }
 
         [Test]
+        public void Edit_ASystemPageSetShowsItsControlsAndFinishLeavesItsPageWorking()
+        {
+            Open("admin", "&PK=" + Sql.Scalar("select af_row_id from sy_pgs where pageset_id = 'ps_function_register'"));
+            Nav("Next");
+            Assert.AreEqual("Function ID|Name|Description|Type", string.Join("|", new[] { 2, 3, 4, 6 }.Select(i => Cell("txt_control_name", i))));
+            Nav("Next");
+            Nav("Next");
+            Nav("Next");
+            Nav("Finish");
+            StringAssert.Contains("DisplayGrid.aspx", web.Url);
+
+            // the Function Register: New and Save, then Edit and Save
+            const string F = "ctl00$ContentPlaceHolder3$", Register = "AF_functionRegister.aspx?pgs_id=ps_function_register&mn=3";
+            cleanup.Add("delete from my_function_register where fr_name like '" + name + "%'");
+            web.Get(Register);
+            web.PostBack("", F + "p_function_register_fr_name", name, F + "btnSave", "Save");
+            string record = Sql.Scalar("select af_row_id from my_function_register where fr_name = '" + name + "'");
+            web.Get(Register + "&PK=" + record);
+            Assert.AreEqual(name, web.Value(F + "p_function_register_fr_name"));
+            web.PostBack("", F + "p_function_register_fr_name", name + " 2", F + "btnUpdate", "Save");
+            Assert.AreEqual(name + " 2|Expression", Sql.Scalar("select concat_ws('|', fr_name, ft_type) from my_function_register where af_row_id = '" + record + "'"));
+        }
+
+        [Test]
         public void Copy_StartsFromTheSourceWithAnEmptyNameAndFinishMakesASecondPageSet()
         {
             string source = CreatePageSet(), before = Controls("af_row_id, control_id, control_name");
