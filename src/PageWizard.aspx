@@ -148,15 +148,21 @@ function showpageicon() {
 }
 
 // steps 2 and 3: a row more, or row i less (the buttons then post back). The fields of the row removed are not
-// posted: the server builds the grid again without that row, and would give the next row the values posted for it.
+// posted, and the rows below it post under the number one less: the server builds the grid again without that row.
 function pwLeaveOut(button) {
     var row = pwEl(button);
     while (row != null && row.tagName != 'TR')
         row = row.parentNode;
-    var fields = (row == null) ? [] : row.getElementsByTagName('*');
-    for (var k = 0; k < fields.length; k++)
-        if (/^(INPUT|SELECT|TEXTAREA)$/.test(fields[k].tagName) && fields[k].type != 'image')
-            fields[k].disabled = true;
+    for (var r = row; r != null; r = r.nextSibling) {
+        var fields = (r.getElementsByTagName == null) ? [] : r.getElementsByTagName('*');
+        for (var k = 0; k < fields.length; k++)
+            if (/^(INPUT|SELECT|TEXTAREA)$/.test(fields[k].tagName) && fields[k].type != 'image') {
+                if (r == row)
+                    fields[k].disabled = true;
+                else
+                    fields[k].name = fields[k].name.replace(/_(\d+)$/, function (m, n) { return '_' + (n - 1); });
+            }
+    }
 }
 function AddChildRowValue(page) {
     pwPut('_sys' + page + '_ChildDelCount', '0');

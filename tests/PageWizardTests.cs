@@ -150,13 +150,25 @@ namespace MaxBlox.Tests
             Click(kind.ToLower() + "_{p}", "_sys{p}_" + kind + "RowCount", (Count(kind + "RowCount") + 1).ToString(), "_sys{p}_" + kind + "DelCount", "0");
         }
 
-        private void RemoveRow(string kind, int row)
+        // (changes: the values chosen before, not read yet)
+        private void RemoveRow(string kind, int row, params string[] changes)
         {
             List<string> nv = new List<string> { "_sys{p}_" + kind + "RowCount", (Count(kind + "RowCount") - 1).ToString(), "_sys{p}_" + kind + "DelCount", row.ToString() };
-            foreach (string field in web.FormFields().Keys) // the script leaves out the fields of a master field or event row removed
-                if (kind != "" && field.StartsWith(Name("{p}_" + kind.ToLower() + "_")) && field.EndsWith("_" + row))
-                    nv.AddRange(new[] { field, null });
-            Click((kind == "" ? "remove_{p}_" : kind == "Child" ? "{p}_" : "{p}_Event") + row, nv.ToArray());
+            List<string> renamed = new List<string>();
+            Dictionary<string, string> fields = web.FormFields();
+            for (int i = 0; i < changes.Length; i += 2)
+                fields[Name(changes[i])] = changes[i + 1];
+            // the script leaves out the fields of a master field or event row removed, and numbers the rows below it one less
+            foreach (KeyValuePair<string, string> field in fields)
+            {
+                Match m = Regex.Match(field.Key, "^(" + Regex.Escape(Name("{p}_" + kind.ToLower() + "_")) + ".*_)(\\d+)$");
+                if (kind == "" || !m.Success || int.Parse(m.Groups[2].Value) < row)
+                    continue;
+                nv.AddRange(new[] { field.Key, null });
+                if (int.Parse(m.Groups[2].Value) > row)
+                    renamed.AddRange(new[] { m.Groups[1].Value + (int.Parse(m.Groups[2].Value) - 1), field.Value });
+            }
+            Click((kind == "" ? "remove_{p}_" : kind == "Child" ? "{p}_" : "{p}_Event") + row, Concat(nv.ToArray(), renamed.ToArray()));
         }
 
         private List<string> Column(string prefix, string field)
@@ -293,10 +305,14 @@ namespace MaxBlox.Tests
             Post("{p}_child_master_obj_2", "{p}_child_display_att_1", "code", "{p}_child_attrib_id_2", "second", "{p}_child_master_obj_2", "ob_pgs");
             CollectionAssert.AreEqual(new[] { "first", "second" }, Column("_child_", "attrib_id"));
             Assert.AreEqual("code", web.Value(Name("{p}_child_display_att_1")));
-            RemoveRow("Child", 1);
+            AddRow("Child");
+            Post("{p}_child_master_obj_3", "{p}_child_attrib_id_3", "third", "{p}_child_master_obj_3", master);
+            RemoveRow("Child", 2, "{p}_child_display_att_3", "title");
 
-            CollectionAssert.AreEqual(new[] { "second" }, Column("_child_", "attrib_id"));
-            Assert.AreEqual("ob_pgs", web.Value(Name("{p}_child_master_obj_1")));
+            CollectionAssert.AreEqual(new[] { "first", "third" }, Column("_child_", "attrib_id"));
+            Assert.AreEqual(master + "|title", web.Value(Name("{p}_child_master_obj_2")) + "|" + web.Value(Name("{p}_child_display_att_2")));
+            RemoveRow("Child", 1);
+            CollectionAssert.AreEqual(new[] { "third" }, Column("_child_", "attrib_id"));
         }
 
         [Test]
@@ -314,9 +330,18 @@ namespace MaxBlox.Tests
             AddRow("Event");
             Post("{p}_event_page_event_2", "{p}_event_event_sequence_1", "5", "{p}_event_page_event_2", "pl");
             CollectionAssert.AreEqual(new[] { "pbs", "pl" }, Column("_event_", "page_event"));
-            RemoveRow("Event", 1);
+            AddRow("Event");
+            Post("{p}_event_page_event_3", "{p}_event_page_event_3", "pas");
+            Post("{p}_event_event_type_3", "{p}_event_event_type_3", "ad");
+            string copyRecord = Sql.Scalar("select af_row_id from sy_page_events_advanced where function_name = 'CopyRecord'");
+            RemoveRow("Event", 2, "{p}_event_event_function_3", copyRecord, "{p}_event_event_sequence_3", "3");
 
-            CollectionAssert.AreEqual(new[] { "pl" }, Column("_event_", "page_event"));
+            CollectionAssert.AreEqual(new[] { "pbs", "pas" }, Column("_event_", "page_event"));
+            Assert.AreEqual(copyRecord + "|3", web.Value(Name("{p}_event_event_function_2")) + "|" + web.Value(Name("{p}_event_event_sequence_2")));
+            Nav("Next");
+            Nav("Finish");
+            Assert.AreEqual("pas|ad|" + copyRecord + "|3, pbs|v|1000|5", Rows("page_event, event_type, event_function, event_sequence", "sy_pg_evnt",
+                "page_id = (select af_row_id from sy_pg where page_id = 'p_" + id + "')"));
         }
 
         [Test]

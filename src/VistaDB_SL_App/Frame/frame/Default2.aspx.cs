@@ -506,10 +506,12 @@ public partial class app_frame_Default2 : System.Web.UI.Page
         }
         if (GlobalValues.loadchildwizard == true)
         {
+            GetPageChildRows();
             LoadWizardMasterFields();
         }
         if (GlobalValues.loadeventwizard == true)
         {
+            GetPageEventRows();
             LoadWizardPageEvents();
         }
     }
