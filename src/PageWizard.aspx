@@ -153,8 +153,8 @@ function pwLeaveOut(button) {
     var row = pwEl(button);
     while (row != null && row.tagName != 'TR')
         row = row.parentNode;
-    for (var r = row; r != null; r = r.nextSibling) {
-        var fields = (r.getElementsByTagName == null) ? [] : r.getElementsByTagName('*');
+    for (var r = row; r != null; r = r.nextElementSibling) {
+        var fields = r.getElementsByTagName('*');
         for (var k = 0; k < fields.length; k++)
             if (/^(INPUT|SELECT|TEXTAREA)$/.test(fields[k].tagName) && fields[k].type != 'image') {
                 if (r == row)
