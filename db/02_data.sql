@@ -254,6 +254,10 @@ INSERT INTO sy_pgs_srh (af_row_id, pageset_id, page_id, search_seq, search_attri
   ('srh.fr.1', @pgs_fr, 'p_function_register', 1, 'id', 'Function ID', 1, 0),
   ('srh.fr.2', @pgs_fr, 'p_function_register', 2, 'fr_name', 'Name', 1, 1),
   ('srh.fr.3', @pgs_fr, 'p_function_register', 3, 'ft_type', 'Type', 1, 0);
+-- list columns of the other system page sets: their page's visible controls
+INSERT INTO sy_pgs_srh (af_row_id, pageset_id, page_id, search_seq, search_attrib_id, search_attrib_name, list_flag, quick_search)
+  SELECT left(md5(concat('srh.', c.pg, '.', c.id)), 16), left(md5(p.ps), 16), c.pg, c.seq, c.id, c.name, 1, 0
+  FROM t_ctr c JOIN t_ps p ON p.pg = c.pg WHERE c.vis AND p.ps NOT IN ('ps_pageset', 'ps_function_register');
 
 -- functions, registered functions, system variables, advanced events
 INSERT INTO my_function (af_row_id, fn_name, fn_type, fn_code) VALUES
@@ -278,7 +282,7 @@ UPDATE sy_rol_acc SET af_row_id = left(md5(af_row_id), 16);
 UPDATE sy_obj_acc SET af_row_id = left(md5(af_row_id), 16);
 UPDATE sy_acr_mem SET af_row_id = left(md5(af_row_id), 16) WHERE length(af_row_id) <> 16;
 UPDATE sy_bnd SET af_row_id = left(md5(af_row_id), 16);
-UPDATE sy_pgs_srh SET af_row_id = left(md5(af_row_id), 16);
+UPDATE sy_pgs_srh SET af_row_id = left(md5(af_row_id), 16) WHERE length(af_row_id) <> 16;
 UPDATE my_function SET af_row_id = left(md5(af_row_id), 16);
 UPDATE my_function_register SET af_row_id = left(md5(af_row_id), 16);
 UPDATE my_fn_register_child SET af_row_id = left(md5(af_row_id), 16), id = left(md5(id), 16);

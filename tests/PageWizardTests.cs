@@ -469,6 +469,10 @@ namespace MaxBlox.Tests
         [Test]
         public void Edit_ASystemPageSetShowsItsControlsAndFinishLeavesItsPageWorking()
         {
+            Open("admin", "&PK=" + Sql.Scalar("select af_row_id from sy_pgs where pageset_id = 'ps_page'"));
+            Nav("Next");
+            Assert.AreEqual("Page Id|Page Name|Description", string.Join("|", new[] { 2, 3, 4 }.Select(i => Cell("txt_control_name", i))));
+
             Open("admin", "&PK=" + Sql.Scalar("select af_row_id from sy_pgs where pageset_id = 'ps_function_register'"));
             Nav("Next");
             Assert.AreEqual("Function ID|Name|Description|Type", string.Join("|", new[] { 2, 3, 4, 6 }.Select(i => Cell("txt_control_name", i))));
