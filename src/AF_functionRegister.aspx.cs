@@ -104,7 +104,8 @@ public partial class app_frame_function_register : System.Web.UI.Page
                 tdownerid.Visible = true;
             }
         }
-        
+        rd.Close();
+        conn.Close();
     }
 
     void GetRecord()
@@ -172,7 +173,7 @@ public partial class app_frame_function_register : System.Web.UI.Page
             cmd.Parameters.AddWithValue("@usergroup", Session["account-usergroup"].ToString());
             cmd.ExecuteNonQuery();
 
-            mySql = "SELECT id FROM tfunction_register ORDER BY id DESC LIMIT 1";
+            mySql = "SELECT LAST_INSERT_ID() AS id";
             cmd.Parameters.Clear();
             cmd.CommandText = mySql;
             OleDbDataReader rd = cmd.ExecuteReader();
@@ -285,13 +286,14 @@ public partial class app_frame_function_register : System.Web.UI.Page
             conn1.ConnectionString = System.Configuration.ConfigurationManager.ConnectionStrings["conn"].ConnectionString;
             conn1.Open();
             String mySql = "SELECT tfunction_register.*,ifnull(tcus_owner.tcus_owner_name,'ONC') owner_name FROM toneconstop.tfunction_register left join tcus_owner on tfunction_register.tcus_owner_rowid = tcus_owner.id "
-                           + "Where tfunction_register.fr_name = ?";
+                           + "Where tfunction_register.fr_name = ? and tfunction_register.id <> ?";
             if (Session["account-company"].ToString() != "ONC")
             {
                 mySql += " and tfunction_register.tcus_owner_rowid = ?";
             }
             OleDbCommand cmd = new OleDbCommand(mySql, conn1);
             cmd.Parameters.AddWithValue("@fr_name", p_function_register_fr_name.Text.Trim());
+            cmd.Parameters.AddWithValue("@id", p_function_register_id.Text);
             if (Session["account-company"].ToString() != "ONC")
             {
                 cmd.Parameters.AddWithValue("@owner", p_function_register_owner_id.Value);
@@ -556,7 +558,6 @@ public partial class app_frame_function_register : System.Web.UI.Page
             rb.Text = "";
             rb.ID = "rdB" + counterfn;
             tc2.Controls.Add(rb);
-            counterfn = counterfn + 1;
             TableCell tc3 = new TableCell();
             DropDownList dl = new DropDownList();
             dl.EnableViewState = false;
@@ -630,9 +631,9 @@ public partial class app_frame_function_register : System.Web.UI.Page
         ListItem li5 = new ListItem();
         li5.Text = "Not Defined";
         dl.Items.Add(li5);
-        tc2.Controls.Add(dl);
+        tc3.Controls.Add(dl);
 
-        return tc2;
+        return tc3;
     }
 
     private int CalWidth(DataTable dt, int col)

@@ -124,7 +124,14 @@ namespace MaxBlox.Tests
         public void FunctionWithoutArguments_ShowsNoParametersSpecified()
         {
             string fn = AddFunction("Function", "");
+            // and one declared without parentheses, a call in its body
+            Sql.Execute("insert into my_function (af_row_id, fn_name, fn_type, fn_code) values ('" + key.Substring(0, 15) + "n', 'Np" + key +
+                "', 'Function', 'Function Np" + key + "\n  Np" + key + " = Len(\"ab\")\nEnd Function')");
             WebClientHelper web = NewWithFunction("admin", fn);
+            StringAssert.Contains("No Parameters specified.", web.Html);
+            Assert.AreEqual("0", web.Value(P + "hfParamterCount"));
+
+            web.PostBack(P + "p_function_register_fr_selected_fnExp", P + "p_function_register_fr_selected_fnExp", "Np" + key);
             StringAssert.Contains("No Parameters specified.", web.Html);
             Assert.AreEqual("0", web.Value(P + "hfParamterCount"));
         }
@@ -198,6 +205,12 @@ namespace MaxBlox.Tests
             Assert.AreEqual("99000|Changed " + key + "|" + User1, Row(record, "id, fr_name, owner_id"));
             Assert.AreEqual("a=2,b={!CurrentUser}", Parameters(record));
             Assert.AreEqual("0", Sql.Scalar("select count(*) from my_fn_register_child where af_row_id like '" + key.Substring(0, 15) + "%'"));
+
+            // a value too long for its column: the parameters stay as they were
+            web.Get(Page + "&PK=" + record);
+            web.PostBack("", "paramTB0", "3", "paramTB1", new string('x', 300), P + "btnUpdate", "Save");
+            StringAssert.Contains("Data Update not successful.", web.Html);
+            Assert.AreEqual("a=2,b={!CurrentUser}", Parameters(record));
         }
 
         [Test]

@@ -139,9 +139,11 @@ public class app_frame_function_register : System.Web.UI.Page
                 p_function_register_id.Text = dsevalue.Tables[0].Rows[0]["id"].ToString();
                 p_function_register_fr_name.Text = dsevalue.Tables[0].Rows[0]["fr_name"].ToString();
                 p_function_register_fr_desc.Text = dsevalue.Tables[0].Rows[0]["fr_desc"].ToString();
-                p_function_register_ft_type.SelectedValue = dsevalue.Tables[0].Rows[0]["ft_type"].ToString();
+                if (p_function_register_ft_type.Items.FindByValue(dsevalue.Tables[0].Rows[0]["ft_type"].ToString()) != null)
+                    p_function_register_ft_type.SelectedValue = dsevalue.Tables[0].Rows[0]["ft_type"].ToString();
                 p_function_register_ft_type_SelectedIndexChanged(null, null);
-                p_function_register_fr_selected_fnExp.SelectedValue = dsevalue.Tables[0].Rows[0]["fr_selected_fnExp"].ToString();
+                if (p_function_register_fr_selected_fnExp.Items.FindByValue(dsevalue.Tables[0].Rows[0]["fr_selected_fnExp"].ToString()) != null)
+                    p_function_register_fr_selected_fnExp.SelectedValue = dsevalue.Tables[0].Rows[0]["fr_selected_fnExp"].ToString();
                 p_function_register_owner_id.Value = dsevalue.Tables[0].Rows[0]["owner_id"].ToString();
                 LoadEditPage lep = new LoadEditPage();
                 txt_p_function_register_owner_id.Text = lep.GetUserIDFromAfrowid(dsevalue.Tables[0].Rows[0]["owner_id"].ToString());
@@ -469,11 +471,12 @@ public class app_frame_function_register : System.Web.UI.Page
         try
         {
             HDDatabase hdb = new HDDatabase();
+            System.Collections.ArrayList commands = new System.Collections.ArrayList();
             if (updateMode)
             {
                 SqlCommand cmd = new SqlCommand("delete from my_fn_register_child where id='" +
                     p_function_register_af_row_id.Value.Replace("'", "''") + "'");
-                hdb.ExecuteCmdObj(cmd);
+                commands.Add(cmd);
             }
             for (int i = 0; i < Int32.Parse(hfParamterCount.Value); i++)
             {
@@ -483,13 +486,15 @@ public class app_frame_function_register : System.Web.UI.Page
                         "values ('" + sr.getHashKey() + "','" + afRowID.Replace("'", "''") + "','" + paramName.Replace("'", "''") + "','" + paramValue.Replace("'", "''") +
                         "')";
                 SqlCommand cmd = new SqlCommand(sql);
-                hdb.ExecuteCmdObj(cmd);
+                commands.Add(cmd);
             }
+            hdb.ExecuteCmdObjs(commands);
             hdb = null;
             return true;
         }
-        catch (Exception)
+        catch (Exception err)
         {
+            strErrMessage = err.Message;
             return false;
         }
     }
@@ -669,9 +674,9 @@ public class app_frame_function_register : System.Web.UI.Page
                 if (iPos1 > -1)
                 {
                     iPos1 = iPos1 + "function".Length;
-                    string functionName = textCode1.Substring(iPos1, textCode1.IndexOf("(") - iPos1);
-                    iPos1 = textCode1.IndexOf("(");
-                    textCode = textCode1.Substring(iPos1 + 1, textCode1.IndexOf(")") - iPos1 - 1);
+                    string functionName = textCode1.Substring(iPos1).Split('(', '\n')[0];
+                    iPos1 = iPos1 + functionName.Length;
+                    textCode = iPos1 < textCode1.Length && textCode1[iPos1] == '(' ? textCode1.Substring(iPos1 + 1, textCode1.IndexOf(")", iPos1) - iPos1 - 1) : "";
                 if (textCode.Length > 0)
                 {
                     string[] parameters = textCode.Split(',');
@@ -690,14 +695,11 @@ public class app_frame_function_register : System.Web.UI.Page
                             }
                             catch (Exception) { }
                         }
-                        if (Request.QueryString["VMODE"] != null)
+                        if (Request.QueryString["VMODE"] != null && Request.QueryString["VMODE"].ToString() == "1")
                         {
-                            if (Request.QueryString["VMODE"].ToString() == "1")
-                            {
-                                contentValue += "<tr><td class='defaultFont'><font size='2px'>" + HttpUtility.HtmlEncode(param.Trim()) +
+                            contentValue += "<tr><td class='defaultFont'><font size='2px'>" + HttpUtility.HtmlEncode(param.Trim()) +
                                     "</font></td><td><input type='hidden' disabled='disabled' name='" + lblBoxName + "' id='" + lblBoxName + "' value='" + HttpUtility.HtmlEncode(param.Trim()) + "' />" +
                                     "<input type='text' disabled='disabled' name='" + txtBoxName + "' id='" + txtBoxName + "'" + textValue + " />" + getDropDownScript(i, true) + "</td></tr>";
-                            }
                         }
                         else
                         {
@@ -768,9 +770,9 @@ public class app_frame_function_register : System.Web.UI.Page
                 if (iPos > -1)
                 {
                     iPos = iPos + "function".Length;
-                    functionName = textCode.Substring(iPos, textCode.IndexOf("(") - iPos);
-                    iPos = textCode.IndexOf("(");
-                    string params1 = textCode.Substring(iPos + 1, textCode.IndexOf(")") - iPos - 1);
+                    functionName = textCode.Substring(iPos).Split('(', '\n')[0];
+                    iPos = iPos + functionName.Length;
+                    string params1 = iPos < textCode.Length && textCode[iPos] == '(' ? textCode.Substring(iPos + 1, textCode.IndexOf(")", iPos) - iPos - 1) : "";
                     HtmlTable tblDyn = new HtmlTable();
                     tblDyn.EnableViewState = true;
                     tblDyn.ID = "DynamicTable";
@@ -1062,6 +1064,7 @@ public class app_frame_function_register : System.Web.UI.Page
             sec = null;
         }
         catch{
+            this.txt_p_function_register_owner_id.Enabled = false;
         }
     }
 
