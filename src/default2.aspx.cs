@@ -306,7 +306,7 @@ public partial class app_frame_Default2 : System.Web.UI.Page
             add_but.ToolTip = "Add Event";
             add_but.ImageUrl = "Images/AddRecord.gif";
             add_but.Font.Size = FontUnit.Point(8);
-            add_but.OnClientClick = "javascript:AddEventRowValue('" + pagelistItem.Value + "');";
+            add_but.OnClientClick = "javascript:AddEventRowValue('" + HttpUtility.JavaScriptStringEncode(pagelistItem.Value) + "');";
             add_but.Click += new System.Web.UI.ImageClickEventHandler(tblbtn_Click);
             headercell.Controls.Add(add_but);
 
@@ -316,7 +316,7 @@ public partial class app_frame_Default2 : System.Web.UI.Page
             lnkbtn_but.Text = "Add Event";
             lnkbtn_but.CssClass = "defaultFont";
             lnkbtn_but.Font.Size = FontUnit.Point(8);
-            lnkbtn_but.Attributes.Add("onclick", "AddEventRowValue('" + pagelistItem.Value + "');");
+            lnkbtn_but.Attributes.Add("onclick", "AddEventRowValue('" + HttpUtility.JavaScriptStringEncode(pagelistItem.Value) + "');");
             lnkbtn_but.Click += new System.EventHandler(lk_btn_Click);
             headercell.Controls.Add(lnkbtn_but);
             headercell.VAlign = "middle";

@@ -328,8 +328,11 @@ namespace MaxBlox.Tests
                 web.Options(Name("{p}_event_event_function_1")));
 
             AddRow("Event");
-            Post("{p}_event_page_event_2", "{p}_event_event_sequence_1", "5", "{p}_event_page_event_2", "pl");
+            Post("{p}_event_page_event_2", "{p}_event_event_sequence_1", "5", "{p}_event_page_event_2", "pad");
+            Post("{p}_event_page_event_2", "{p}_event_page_event_2", "pl");
             CollectionAssert.AreEqual(new[] { "pbs", "pl" }, Column("_event_", "page_event"));
+            Assert.AreEqual("a", web.Value(Name("{p}_event_event_type_2")));
+            CollectionAssert.IsSubsetOf(new[] { "a", "av", "ad" }, web.Options(Name("{p}_event_event_type_2")));
             AddRow("Event");
             Post("{p}_event_page_event_3", "{p}_event_page_event_3", "pas");
             Post("{p}_event_event_type_3", "{p}_event_event_type_3", "ad");
@@ -434,6 +437,37 @@ namespace MaxBlox.Tests
         }
 
         [Test]
+        public void Owner_BoxIsDisabledWithoutTheChangeOwnerRight()
+        {
+            Open("admin", "");
+            CollectionAssert.Contains(web.EnabledControls(), "ctl00_ContentPlaceHolder3_pagewizard_txt_owner_id");
+            Open("user1", "");
+            CollectionAssert.DoesNotContain(web.EnabledControls(), "ctl00_ContentPlaceHolder3_pagewizard_txt_owner_id");
+
+            // no page set in the address: the right can't be read, and the box stays disabled
+            web.Get("PageWizard.aspx?mn=2");
+            Assert.IsTrue(Shows("txtpsname"));
+            CollectionAssert.DoesNotContain(web.EnabledControls(), "ctl00_ContentPlaceHolder3_pagewizard_txt_owner_id");
+        }
+
+        [Test]
+        public void Edit_APageIdWithAQuoteReachesTheScriptQuoted()
+        {
+            string pgs = CreatePageSet();
+            foreach (string table in new[] { "sy_pg", "sy_pgs_mem" })
+                Sql.Execute("update " + table + " set page_id = 'p_" + id + "''s' where page_id = 'p_" + id + "'");
+            Open("admin", "&PK=" + pgs);
+            string quoted = "'p_" + id + "\\\\(u0027|')s'"; // the quote escaped, as JavaScriptStringEncode writes it
+            Nav("Next");
+            StringAssert.IsMatch("AddRowValue\\(" + quoted + ",'1'\\)", System.Net.WebUtility.HtmlDecode(web.Html));
+            StringAssert.IsMatch("EditRowValue\\(" + quoted + ",'1'\\)", System.Net.WebUtility.HtmlDecode(web.Html));
+            Nav("Next");
+            StringAssert.IsMatch("AddChildRowValue\\(" + quoted + "\\)", System.Net.WebUtility.HtmlDecode(web.Html));
+            Nav("Next");
+            StringAssert.IsMatch("AddEventRowValue\\(" + quoted + "\\)", System.Net.WebUtility.HtmlDecode(web.Html));
+        }
+
+        [Test]
         public void Edit_BringsEveryStepBackAndFinishUpdatesInsertsAndDeletesControls()
         {
             string pgs = CreatePageSet();
@@ -517,6 +551,14 @@ namespace MaxBlox.Tests
             Assert.AreEqual("af_row_id, age, created_at, created_by, modified_at, modified_by, owner_id, ref, unitprice",
                 Rows("control_id", "sy_pg_ctr", "page_id = (select af_row_id from sy_pg where page_id = 'p_" + id + "_copy')"));
             Assert.AreEqual(before, Controls("af_row_id, control_id, control_name"), "the source is unchanged");
+
+            // a source page without an icon: the copy starts with the default icon (here another than the list's first)
+            const string DefaultIcon = "update sy_pg_ctr set default_value = '{0}' where page_id = 'd552d1a32d3d10f9' and control_id = 'page_icon'";
+            cleanup.Add(string.Format(DefaultIcon, "Images/PageIcons/default.gif"));
+            Sql.Execute(string.Format(DefaultIcon, "Images/PageIcons/wizard.gif"));
+            Sql.Execute("update sy_pg set page_icon = null where page_id = 'p_" + id + "'");
+            Open("admin", "&PK=" + source + "&CPY=0");
+            Assert.AreEqual("Images/PageIcons/wizard.gif", web.Value(Name("ddpageicon")));
         }
 
         [Test]

@@ -235,7 +235,7 @@ public partial class app_frame_Default2 : System.Web.UI.Page
             img.ID = "AddRow" + li.Value;
             img.ImageUrl = "Images/AddRecord.gif";
             img.ToolTip = "Add Control";
-            img.Attributes.Add("onclick", "AddRowValue('" + li.Value + "','" + cpt + "')");
+            img.Attributes.Add("onclick", "AddRowValue('" + HttpUtility.JavaScriptStringEncode(li.Value) + "','" + cpt + "')");
             tdHint.Controls.Add(img);
             tdHint.VAlign = "middle";
             rowHint.Controls.Add(tdHint);
@@ -244,7 +244,7 @@ public partial class app_frame_Default2 : System.Web.UI.Page
             lblAddcontrol.Text = "<a href='#'>Add Control</a>";
             lblAddcontrol.CssClass = "defaultFont";
             lblAddcontrol.Font.Size = FontUnit.Point(8);
-            lblAddcontrol.Attributes.Add("onclick", "AddRowValue('" + li.Value + "','" + cpt + "'); return false;");
+            lblAddcontrol.Attributes.Add("onclick", "AddRowValue('" + HttpUtility.JavaScriptStringEncode(li.Value) + "','" + cpt + "'); return false;");
             tdHint.Controls.Add(lblAddcontrol);
             tdHint.VAlign = "middle";
             rowHint.Controls.Add(tdHint);
@@ -553,7 +553,7 @@ public partial class app_frame_Default2 : System.Web.UI.Page
             imgWizard.ImageUrl = "Images/AddRecord.gif";
             imgWizard.ToolTip = "Add Master Control";
             imgWizard.Font.Size = FontUnit.Point(8);
-            imgWizard.OnClientClick = "javascript:AddChildRowValue('" + li.Value + "');";
+            imgWizard.OnClientClick = "javascript:AddChildRowValue('" + HttpUtility.JavaScriptStringEncode(li.Value) + "');";
             imgWizard.Click += new ImageClickEventHandler(@tblbtn_Click);
             tdHint1.Controls.Add(imgWizard);
             rowHint1.Controls.Add(tdHint1);
@@ -562,7 +562,7 @@ public partial class app_frame_Default2 : System.Web.UI.Page
             lkBtn.Text = "Add Master Control";
             lkBtn.CssClass = "defaultFont";
             lkBtn.Font.Size = FontUnit.Point(8);
-            lkBtn.Attributes.Add("onclick", "AddChildRowValue('" + li.Value + "');");
+            lkBtn.Attributes.Add("onclick", "AddChildRowValue('" + HttpUtility.JavaScriptStringEncode(li.Value) + "');");
             lkBtn.Click += new EventHandler(@lk_btn_Click);
             tdHint1.Controls.Add(lkBtn);
             tdHint1.VAlign = "middle";

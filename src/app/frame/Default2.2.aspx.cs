@@ -31,7 +31,8 @@ public partial class app_frame_Default2 : System.Web.UI.Page, System.Web.Session
         {
             if (ddl_sel_x.SelectedValue.ToLower() == "pl")
             {
-                ddlCtrlAssType.SelectedValue = "a";
+                if (ddlCtrlAssType.Items.FindByValue("a") != null)
+                    ddlCtrlAssType.SelectedValue = "a";
                 ddlCtrlAssType.Items.Remove(ddlCtrlAssType.Items.FindByValue("v"));
 
                 ddlCtrlAss.Enabled = true;

@@ -303,8 +303,7 @@ public partial class app_frame_Default2 : System.Web.UI.Page, System.Web.Session
                 cmdSbject1.Parameters.AddWithValue("@role_id", HttpContext.Current.Session["roleid"].ToString());
                 AddAuditParameters(cmdSbject1);
 
-                if (hdd.ExecuteCmdObj(cmdSbject) > 0 && hdd.ExecuteCmdObj(cmdInsert) > 0)
-                    hdd.ExecuteCmdObj(cmdSbject1);
+                hdd.ExecuteCmdObjs(new ArrayList(new object[] { cmdSbject, cmdInsert, cmdSbject1 }));
 
             }
             hdd = null;
@@ -601,7 +600,7 @@ public partial class app_frame_Default2 : System.Web.UI.Page, System.Web.Session
         }
         catch (Exception ex)
         {
-
+            this.txt_owner_id.Enabled = false;
         }
     }
     #endregion CheckForChangeOwner

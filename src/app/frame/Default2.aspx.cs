@@ -206,7 +206,8 @@ public partial class app_frame_Default2 : System.Web.UI.Page, System.Web.Session
                 {
                     ddtemp.SelectedValue = database.GetColumnValue("Select sy_pg.page_view from sy_pg inner join sy_pgs_mem on sy_pg.page_id = sy_pgs_mem.page_id " +
                                                                     "where sy_pgs_mem.pageset_id  = '" + Request.QueryString["PK"].ToString().Replace("'", "''") + "'");
-                    ddpageicon.SelectedValue = database.GetColumnValue("Select sy_pg.page_icon from sy_pg inner join sy_pgs_mem on sy_pg.page_id = sy_pgs_mem.page_id where sy_pgs_mem.pageset_id  = '" + Request.QueryString["PK"].ToString().Replace("'", "''") + "'");
+                    String strCopyIcon = database.GetColumnValue("Select sy_pg.page_icon from sy_pg inner join sy_pgs_mem on sy_pg.page_id = sy_pgs_mem.page_id where sy_pgs_mem.pageset_id  = '" + Request.QueryString["PK"].ToString().Replace("'", "''") + "'");
+                    ddpageicon.SelectedValue = strCopyIcon != "" ? strCopyIcon : database.GetColumnValue("select default_value from sy_pg_ctr where page_id = 'd552d1a32d3d10f9' and control_id = 'page_icon'");
                     txt_page_tooltip.Text = HttpUtility.HtmlDecode(database.GetColumnValue("Select sy_pg.page_desc from sy_pg inner join sy_pgs_mem on sy_pg.page_id = sy_pgs_mem.page_id where sy_pgs_mem.pageset_id  = '" + Request.QueryString["PK"].ToString().Replace("'", "''") + "'"));
                     
                     GetNextStepValues();

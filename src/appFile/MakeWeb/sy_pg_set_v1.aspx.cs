@@ -391,13 +391,13 @@ public partial class app_frame_Default2 : System.Web.UI.Page
         if (bln_pageevent)
         {
             btn.ID = selvalue + "_Event" + i;
-            btn.OnClientClick = "javascript:RemoveEventRow('" + selvalue + "','" + i + "');";
+            btn.OnClientClick = "javascript:RemoveEventRow('" + HttpUtility.JavaScriptStringEncode(selvalue) + "','" + i + "');";
             btn.Click += new System.Web.UI.ImageClickEventHandler(tblremovebtn_Click);
         }
         else
         {
             btn.ID = selvalue + "_" + i;
-            btn.OnClientClick = "javascript:RemoveChildRow('" + selvalue + "','" + i + "');";
+            btn.OnClientClick = "javascript:RemoveChildRow('" + HttpUtility.JavaScriptStringEncode(selvalue) + "','" + i + "');";
             btn.Click += new System.Web.UI.ImageClickEventHandler(tblremovebtn_Click);
         }
         
@@ -516,7 +516,7 @@ public partial class app_frame_Default2 : System.Web.UI.Page
         btnEdit.ID = "add" + selvalue + "_" + i;
         btnEdit.ImageUrl = "images/edit_wizard.gif";
         btnEdit.ToolTip = "Edit";
-        btnEdit.Attributes.Add("onclick", "EditRowValue('" + selvalue + "','" + i + "');return false;");
+        btnEdit.Attributes.Add("onclick", "EditRowValue('" + HttpUtility.JavaScriptStringEncode(selvalue) + "','" + i + "');return false;");
 
         tc.Width = "25px";
         tc.Controls.Add(btnEdit);
@@ -527,7 +527,7 @@ public partial class app_frame_Default2 : System.Web.UI.Page
         btnRemove.ID = "remove_" + selvalue + "_" + i;
         btnRemove.ImageUrl = "images/delete.gif";
         btnRemove.ToolTip = "Delete";
-        btnRemove.Attributes.Add("onclick", "RemoveRowValue('" + selvalue + "','" + i + "')");
+        btnRemove.Attributes.Add("onclick", "RemoveRowValue('" + HttpUtility.JavaScriptStringEncode(selvalue) + "','" + i + "')");
         btnRemove.Click += new System.Web.UI.ImageClickEventHandler(tblremovebtn_Click);
 
         tc.Width = "25px";

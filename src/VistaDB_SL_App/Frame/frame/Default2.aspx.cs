@@ -165,20 +165,20 @@ public partial class app_frame_Default2 : System.Web.UI.Page
                             dtrNewRow["multiple_recs_page"] = cbmul.Checked;
                             dtrNewRow["control_per_row"] = txtcon.Text;
                             dtrNewRow["first_row_caption_only"] = cbdis.Checked;
-                            if (dtaPage.Columns.Contains("modified_date"))
+                            if (dseObj.Tables[strrowtype].Columns.Contains("modified_date"))
                             {
                                 dtrNewRow["modified_date"] = System.DateTime.Now;
                             }
-                            else if (dtaPage.Columns.Contains("modified_at"))
+                            else if (dseObj.Tables[strrowtype].Columns.Contains("modified_at"))
                             {
                                 dtrNewRow["modified_at"] = System.DateTime.Now;
 
                             }
-                            if (dtaPage.Columns.Contains("created_date"))
+                            if ((IsEdit == false || IsCopy == true) && dseObj.Tables[strrowtype].Columns.Contains("created_date"))
                             {
                                 dtrNewRow["created_date"] = System.DateTime.Now;
                             }
-                            else if (dtaPage.Columns.Contains("created_at"))
+                            else if ((IsEdit == false || IsCopy == true) && dseObj.Tables[strrowtype].Columns.Contains("created_at"))
                             {
                                 dtrNewRow["created_at"] = System.DateTime.Now;
                             }
@@ -664,11 +664,11 @@ public partial class app_frame_Default2 : System.Web.UI.Page
                     drUpdate["modified_at"] = System.DateTime.Now.ToString();
 
                 }
-                if (dseInputInfo.Tables[strtable].Columns.Contains("created_date"))
+                if ((IsEdit == false || IsCopy == true) && dseInputInfo.Tables[strtable].Columns.Contains("created_date"))
                 {
                     drUpdate["created_date"] = System.DateTime.Now.ToString();
                 }
-                else if (dseInputInfo.Tables[strtable].Columns.Contains("created_at"))
+                else if ((IsEdit == false || IsCopy == true) && dseInputInfo.Tables[strtable].Columns.Contains("created_at"))
                 {
                     drUpdate["created_at"] = System.DateTime.Now.ToString();
 
