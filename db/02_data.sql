@@ -5,10 +5,11 @@
 SET @admin = 'e51e0327224a2eb9';
 SET @icon = 'Images/PageIcons/default.gif';
 
--- users, roles, menus, rights
+-- users, roles, menus, rights; a password is kept as '<iterations>:<salt>:<hash>' (PBKDF2 with HMAC-SHA256,
+-- base64): admin / admin and user1 / user1
 INSERT INTO sy_usr (af_row_id, user_id, user_password, role_id) VALUES
-  ('e51e0327224a2eb9', 'admin', 'admin', 'r_admin'),
-  ('usr.user1', 'user1', 'user1', 'r_user');
+  ('e51e0327224a2eb9', 'admin', '10000:QRLKIrMyR4oDeRcZQSiXdA==:ONe5CZQpct8P2Zl0rHlNByH/9J5dZWFaHTsC3PO8W7o=', 'r_admin'),
+  ('usr.user1', 'user1', '10000:lK+ehYbNqkAlQ9iogs9U2w==:m6TGkog/Lgz+PslhS2jEz5EXyJmkc9tPM9sm4WvW9Vs=', 'r_user');
 INSERT INTO sy_rol (af_row_id, role_id, role_name) VALUES
   ('rol.r_admin', 'r_admin', 'Administrator'),
   ('rol.r_user', 'r_user', 'User');

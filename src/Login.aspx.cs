@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Security.Cryptography;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.HtmlControls;
@@ -41,11 +42,11 @@ public class Login : System.Web.UI.Page
             HDDatabase hddb = new HDDatabase();
             DataTable dt = hddb.GetDataTable("select af_row_id, user_id, user_password, role_id from sy_usr where user_id = '" +
                 txtUserId.Text.Trim().Replace("'", "''") + "'");
-            // the password is compared here, case and all (the database compares without case)
+            // the password typed is checked against the salted hash kept
             DataRow user = null;
             foreach (DataRow dr in dt.Rows)
             {
-                if (dr["user_password"].ToString() == txtPassword.Text)
+                if (checkPassword(dr["user_password"].ToString(), txtPassword.Text))
                     user = dr;
             }
             if (user == null)
@@ -75,6 +76,24 @@ public class Login : System.Web.UI.Page
             return;
         }
         Response.Redirect(url);
+    }
+    #endregion
+
+    #region password
+    // stored: "<iterations>:<salt>:<hash>", PBKDF2 (HMAC-SHA256) of the password, salt and hash in base64
+    private static bool checkPassword(string stored, string password)
+    {
+        string[] parts = stored.Split(':');
+        if (parts.Length != 3)
+            return false;
+        byte[] hash = Convert.FromBase64String(parts[2]);
+        byte[] typed;
+        using (Rfc2898DeriveBytes kdf = new Rfc2898DeriveBytes(password, Convert.FromBase64String(parts[1]), int.Parse(parts[0]), HashAlgorithmName.SHA256))
+            typed = kdf.GetBytes(hash.Length);
+        int diff = 0;
+        for (int i = 0; i < hash.Length; i++)
+            diff |= hash[i] ^ typed[i];
+        return diff == 0;
     }
     #endregion
 

@@ -33,10 +33,10 @@ namespace MaxBlox.Tests
         }
 
         #region helpers
-        private WebClientHelper LoggedIn(string user)
+        private WebClientHelper LoggedIn(string user, string password = null)
         {
             WebClientHelper web = new WebClientHelper();
-            web.Login(user, user);
+            web.Login(user, password ?? user);
             return web;
         }
 
@@ -292,9 +292,9 @@ namespace MaxBlox.Tests
             // a user of a role that may open the menu but holds no rights on the object
             cleanup.Add("delete from sy_usr where af_row_id = '" + key + "'");
             cleanup.Add("delete from sy_rol_acc where af_row_id = '" + key + "'");
-            Sql.Execute("insert into sy_usr (af_row_id, user_id, user_password, role_id) values ('" + key + "', 'u" + key + "', 'u" + key + "', 'r" + key + "')");
+            Sql.Execute("insert into sy_usr (af_row_id, user_id, user_password, role_id) select '" + key + "', 'u" + key + "', user_password, 'r" + key + "' from sy_usr where user_id = 'user1'");
             Sql.Execute("insert into sy_rol_acc (af_row_id, role_id, menu_id, is_accessible) values ('" + key + "', 'r" + key + "', 3, 1)");
-            WebClientHelper web = LoggedIn("u" + key);
+            WebClientHelper web = LoggedIn("u" + key, "user1");
             web.Get(Page + "&PK=" + record);
 
             StringAssert.Contains("You do not have sufficient access permission.", web.Html);

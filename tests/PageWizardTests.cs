@@ -53,10 +53,10 @@ namespace MaxBlox.Tests
         }
 
         #region driver: one wizard session, posting what the page's script would set
-        private void Open(string user, string query)
+        private void Open(string user, string query, string password = null)
         {
             web = new WebClientHelper();
-            web.Login(user, user);
+            web.Login(user, password ?? user);
             web.Get(Page + query);
             pg = web.Value(Name("$SelChildPage"));
         }
@@ -568,9 +568,9 @@ namespace MaxBlox.Tests
             string user = key + "00000009";
             cleanup.Add("delete from sy_usr where af_row_id = '" + user + "'");
             cleanup.Add("delete from sy_rol_acc where af_row_id = '" + user + "'");
-            Sql.Execute("insert into sy_usr (af_row_id, user_id, user_password, role_id) values ('" + user + "', 'u" + key + "', 'u" + key + "', 'r" + key + "')");
+            Sql.Execute("insert into sy_usr (af_row_id, user_id, user_password, role_id) select '" + user + "', 'u" + key + "', user_password, 'r" + key + "' from sy_usr where user_id = 'user1'");
             Sql.Execute("insert into sy_rol_acc (af_row_id, role_id, menu_id, is_accessible) values ('" + user + "', 'r" + key + "', 2, 1)");
-            Open("u" + key, "");
+            Open("u" + key, "", "user1");
             Assert.IsTrue(Shows("txtpsname"));
 
             foreach (string refused in new[] { Page.Replace("mn=2", "mn=3"), Page + "&PK=344961118ffa7e65" })

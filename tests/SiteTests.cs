@@ -14,6 +14,7 @@ namespace MaxBlox.Tests
 
             StringAssert.EndsWith("/DisplayGrid.aspx?mn=2&pgs_id=ps_pageset", web.Url);
             StringAssert.Contains("Function Register", web.Html);
+            StringAssert.DoesNotContain("admin", Sql.Scalar("select user_password from sy_usr where user_id = 'admin'"), "kept as a hash");
         }
 
         [Test]
