@@ -11,7 +11,7 @@ FCGI_PORT=${MAXBLOX_FCGI_PORT:-9001}
 RUN=${MAXBLOX_RUN:-/tmp/maxblox}
 mkdir -p $RUN
 
-# MariaDB, in SQL Server flavour (design: MSSQL mode plus strict)
+# MariaDB, in SQL Server flavour (sql_mode MSSQL plus STRICT_ALL_TABLES)
 if ! mariadb-admin ping --silent >/dev/null 2>&1; then
     [ -d /var/lib/mysql/mysql ] || mariadb-install-db --user=mysql >$RUN/mariadb-install.log 2>&1
     mkdir -p /run/mysqld && chown mysql:mysql /run/mysqld

@@ -12,6 +12,6 @@ mono "${NUGET_PACKAGES:-$HOME/.nuget/packages}/nunit.consolerunner/3.16.3/tools/
     tests/bin/MaxBlox.Tests.dll --noresult 2>&1 | tee $RUN/nunit.log
 rc=${PIPESTATUS[0]}
 bash stop.sh
-# the plain closing line
+# the summary line: "<n> passed, <m> failed"
 sed -n 's/^ *Test Count: [0-9]*, Passed: \([0-9]*\), Failed: \([0-9]*\).*/\1 passed, \2 failed/p' $RUN/nunit.log
 exit $rc
