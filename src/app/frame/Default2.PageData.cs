@@ -16,20 +16,19 @@ public partial class app_frame_Default2 : System.Web.UI.Page, System.Web.Session
 
     private void ddlObj_SelectedIndexChanged(object sender, EventArgs e)
     {
-        DropDownList ddl_sel_x = new DropDownList();
-        ddl_sel_x = (DropDownList)(sender);
+        DropDownList ddlChanged = (DropDownList)sender;
 
         //dynamic created controls
-        DropDownList ddlCtrlAss = (DropDownList)dynamicDisplay.FindControl(frmObj.Controls, (ddl_sel_x.SkinID + "_event_event_ass_cont_" + ddl_sel_x.ID.Substring(ddl_sel_x.ID.LastIndexOf('_') + 1)));
-        DropDownList ddlCtrlAssFunc = (DropDownList)dynamicDisplay.FindControl(frmObj.Controls, (ddl_sel_x.SkinID + "_event_event_function_" + ddl_sel_x.ID.Substring(ddl_sel_x.ID.LastIndexOf('_') + 1)));
-        DropDownList ddlCtrlAssType = (DropDownList)dynamicDisplay.FindControl(frmObj.Controls, (ddl_sel_x.SkinID + "_event_event_type_" + ddl_sel_x.ID.Substring(ddl_sel_x.ID.LastIndexOf('_') + 1)));
+        DropDownList ddlCtrlAss = (DropDownList)dynamicDisplay.FindControl(frmObj.Controls, (ddlChanged.SkinID + "_event_event_ass_cont_" + ddlChanged.ID.Substring(ddlChanged.ID.LastIndexOf('_') + 1)));
+        DropDownList ddlCtrlAssFunc = (DropDownList)dynamicDisplay.FindControl(frmObj.Controls, (ddlChanged.SkinID + "_event_event_function_" + ddlChanged.ID.Substring(ddlChanged.ID.LastIndexOf('_') + 1)));
+        DropDownList ddlCtrlAssType = (DropDownList)dynamicDisplay.FindControl(frmObj.Controls, (ddlChanged.SkinID + "_event_event_type_" + ddlChanged.ID.Substring(ddlChanged.ID.LastIndexOf('_') + 1)));
 
 
         DataTable dt_ass_func_v;
         //page controls
-        if (ddl_sel_x.ID.IndexOf("page_event") > 0)
+        if (ddlChanged.ID.IndexOf("page_event") > 0)
         {
-            if (ddl_sel_x.SelectedValue.ToLower() == "pl")
+            if (ddlChanged.SelectedValue.ToLower() == "pl")
             {
                 if (ddlCtrlAssType.Items.FindByValue("a") != null)
                     ddlCtrlAssType.SelectedValue = "a";
@@ -57,7 +56,7 @@ public partial class app_frame_Default2 : System.Web.UI.Page, System.Web.Session
                 ddlCtrlAss.Enabled = true;
 
             }
-            else if (ddl_sel_x.SelectedValue.ToLower() == "pad")
+            else if (ddlChanged.SelectedValue.ToLower() == "pad")
             {
                 ddlCtrlAssFunc.Items.Clear();
                 DataTable dt_ass_func_v1 = database.GetDataTable("Select function_name as FN_Name,af_row_id as FN_id from sy_page_events_advanced");
@@ -74,7 +73,7 @@ public partial class app_frame_Default2 : System.Web.UI.Page, System.Web.Session
             }
             else
             {
-                if (ddl_sel_x.SelectedValue.ToLower() == "pas" || ddl_sel_x.SelectedValue.ToLower() == "pau")
+                if (ddlChanged.SelectedValue.ToLower() == "pas" || ddlChanged.SelectedValue.ToLower() == "pau")
                 {
                     ddlCtrlAssType.Items.Remove(ddlCtrlAssType.Items.FindByValue("av"));
                     ddlCtrlAssType.Items.Remove(ddlCtrlAssType.Items.FindByValue("a"));
@@ -101,7 +100,7 @@ public partial class app_frame_Default2 : System.Web.UI.Page, System.Web.Session
                 }
             }
         }
-        else if (ddl_sel_x.SelectedValue.ToLower() == "a")
+        else if (ddlChanged.SelectedValue.ToLower() == "a")
         {
             ddlCtrlAss.Items.Clear();
 
@@ -123,7 +122,7 @@ public partial class app_frame_Default2 : System.Web.UI.Page, System.Web.Session
 
             ddlCtrlAss.Enabled = true;
         }
-        else if (ddl_sel_x.SelectedValue.ToLower() == "av")
+        else if (ddlChanged.SelectedValue.ToLower() == "av")
         {
             ddlCtrlAss.Items.Clear();
             ddlCtrlAssFunc.Items.Clear();
@@ -153,7 +152,7 @@ public partial class app_frame_Default2 : System.Web.UI.Page, System.Web.Session
 
             ddlCtrlAss.Enabled = true;
         }
-        else if (ddl_sel_x.SelectedValue.ToLower() == "v")
+        else if (ddlChanged.SelectedValue.ToLower() == "v")
         {
             ddlCtrlAssFunc.Items.Clear();
             dt_ass_func_v = database.GetDataTable("Select fr_name as FN_Name,id as FN_id from my_function_register where fr_isValidation = 1 and ft_type='Function'");
@@ -164,7 +163,7 @@ public partial class app_frame_Default2 : System.Web.UI.Page, System.Web.Session
             dt_ass_func_v = null;
             ddlCtrlAss.Enabled = false;
         }
-        else if (ddl_sel_x.SelectedValue.ToLower() == "ad")
+        else if (ddlChanged.SelectedValue.ToLower() == "ad")
         {
             ddlCtrlAssFunc.Items.Clear();
             dt_ass_func_v = database.GetDataTable("Select function_name as FN_Name,af_row_id as FN_id from sy_page_events_advanced");
@@ -207,13 +206,10 @@ public partial class app_frame_Default2 : System.Web.UI.Page, System.Web.Session
         DataRow objDR;
         string strpgid = "";
         ScreenReader SR = new ScreenReader();
-        new Master();
 
         PageInfoLoad PIL = new PageInfoLoad();
         dsePageInfo = PIL.GetPageSetPageCtrlInfo(strPageSetId);
-        DataTable dtblPageSet = dsePageInfo.Tables["PageSet"];
         DataTable dtblPage = dsePageInfo.Tables["Page"];
-        DataTable dtblPageKeys = dsePageInfo.Tables["PageKeys"];
         DataTable dtblPageCtrl = dsePageInfo.Tables["PageCtrl"];
 
         if (!dsePageInputInfo.Tables.Contains(dtblPage.Rows[0]["page_id"].ToString()))
@@ -328,13 +324,10 @@ public partial class app_frame_Default2 : System.Web.UI.Page, System.Web.Session
         DataRow objDR;
         string strpgid = "";
         ScreenReader SR = new ScreenReader();
-        new Master();
 
         PageInfoLoad PIL = new PageInfoLoad();
         dsePageInfo = PIL.GetPageSetPageCtrlInfo(strPageSetId);
-        DataTable dtblPageSet = dsePageInfo.Tables["PageSet"];
         DataTable dtblPage = dsePageInfo.Tables["Page"];
-        DataTable dtblPageKeys = dsePageInfo.Tables["PageKeys"];
         DataTable dtblPageCtrl = dsePageInfo.Tables["PageCtrl"];
 
         arrDR_cur = dtblPageCtrl.Select("control_id = 'af_row_id'");
@@ -510,7 +503,6 @@ public partial class app_frame_Default2 : System.Web.UI.Page, System.Web.Session
 
         ScreenReader SR;
         DataTable dtblPage;
-        DataTable dtblPageKeys;
         DataTable dtblPageCtrl;
 
         dynamicDisplay = new DynamicDisplayI();
@@ -518,13 +510,10 @@ public partial class app_frame_Default2 : System.Web.UI.Page, System.Web.Session
         for (int i = 0; i <= pagesetlst.GetUpperBound(0); i++)
         {
             SR = new ScreenReader();
-            new Master();
             PIL = new PageInfoLoad();
             strpagesetid = pagesetlst[i, 1].ToString();
             dsePageInfo = PIL.GetPageSetPageCtrlInfo(strpagesetid);
-            DataTable dtblPageSet = dsePageInfo.Tables["PageSet"];
             dtblPage = dsePageInfo.Tables["Page"];
-            dtblPageKeys = dsePageInfo.Tables["PageKeys"];
             dtblPageCtrl = dsePageInfo.Tables["PageCtrl"];
 
             if (strpagesetid == "ps_dobj" || strpagesetid == "ps_dobj_att")

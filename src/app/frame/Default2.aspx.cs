@@ -283,10 +283,10 @@ public partial class app_frame_Default2 : System.Web.UI.Page, System.Web.Session
         Label lblmessage = new Label();
         try{
          ddi = new DynamicDisplayI();
-                System.Web.UI.Control wst = ddi.FindControl(pagewizard.Parent.Controls, "lblMessages");  
-                if (wst != null && wst is Label)
+                System.Web.UI.Control ctlMessages = ddi.FindControl(pagewizard.Parent.Controls, "lblMessages");  
+                if (ctlMessages != null && ctlMessages is Label)
                 {
-                    lblmessage = (Label)wst;
+                    lblmessage = (Label)ctlMessages;
                 }
         }catch(Exception e){
             LogWriter.WriteLog("Error :getMessageLabel " + e.Message);
