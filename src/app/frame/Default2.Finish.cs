@@ -38,13 +38,11 @@ public partial class app_frame_Default2 : System.Web.UI.Page, System.Web.Session
 
         PageInfoLoad pif = new PageInfoLoad();
 
-        dsePageInfo = new DataSet();
         dseInputInfo = new DataSet();
         dsePageInfo = pif.GetPageSetPageCtrlInfo("ps_dobj");
 
         for (int i = 1; i <= strTables.GetUpperBound(0); i++)
         {
-            dse = new DataSet();	//For holding temporary dataset
             strTable = strTables[i, 1].ToString();
             dse = pif.GetPageSetPageCtrlInfo(strTable);
             dsePageInfo.Tables["Page"].Merge(dse.Tables["Page"]);
@@ -275,35 +273,34 @@ public partial class app_frame_Default2 : System.Web.UI.Page, System.Web.Session
 
             ScreenReader screenReader = new ScreenReader();
             HDDatabase hdd = new HDDatabase();
-            DataTable dt = new DataTable();
             //to add default menu
-            dt = hdd.GetDataTable("select * from sy_acr_mem where acr_id='" + "a5878586119ae1fa" + "'");
+            DataTable dt = hdd.GetDataTable("select * from sy_acr_mem where acr_id='a5878586119ae1fa'");
             if (dt != null && dt.Rows.Count > 0 && dt.Select("af_row_id='d2cb685b0242bc2e'")[0]["mem_value1"].ToString().ToLower() == "true")
             {
-                string rolid = dt.Select("af_row_id='c4ccf2b1b2bf4c37'")[0]["mem_value1"].ToString();
+                string parentMenuId = dt.Select("af_row_id='c4ccf2b1b2bf4c37'")[0]["mem_value1"].ToString();
                 string MENUID = getAutoNumberValue("sy_mnu", "menu_id");
 
-                string strInsert = "insert into sy_mnu(af_row_id, menu_id, menu_name, parent_menu_id, pageset_id, pageset_url_type, menu_seq, is_active, created_by, created_at, modified_at, modified_by,owner_id)  values(@af_row_id," + MENUID + ",@menu_name," + rolid + ",@pageset_id,1," + getAutoNumberValue("sy_mnu", "menu_seq") + ",1,@created_by,@created_at,@modified_at,@modified_by,@owner_id)";
+                string strInsert = "insert into sy_mnu(af_row_id, menu_id, menu_name, parent_menu_id, pageset_id, pageset_url_type, menu_seq, is_active, created_by, created_at, modified_at, modified_by,owner_id)  values(@af_row_id," + MENUID + ",@menu_name," + parentMenuId + ",@pageset_id,1," + getAutoNumberValue("sy_mnu", "menu_seq") + ",1,@created_by,@created_at,@modified_at,@modified_by,@owner_id)";
                 SqlCommand cmdInsert = new SqlCommand(strInsert);
                 cmdInsert.Parameters.AddWithValue("@af_row_id", screenReader.getHashKey());
                 cmdInsert.Parameters.AddWithValue("@menu_name", txtpsname.Text);
                 cmdInsert.Parameters.AddWithValue("@pageset_id", ps_id.Value);
                 AddAuditParameters(cmdInsert);
 
-                string strSbject = "insert into sy_obj_acc(af_row_id, role_id, object_id, [read], [create], edit, [delete], created_by, created_at, modified_at, modified_by,owner_id) values(@af_row_id,@role_id,@object_id,1,1,1,1,@created_by,@created_at,@modified_at,@modified_by,@owner_id)";
-                SqlCommand cmdSbject = new SqlCommand(strSbject);
-                cmdSbject.Parameters.AddWithValue("@af_row_id", screenReader.getHashKey());
-                cmdSbject.Parameters.AddWithValue("@role_id", HttpContext.Current.Session["roleid"].ToString());
-                cmdSbject.Parameters.AddWithValue("@object_id", obj_id.Value);
-                AddAuditParameters(cmdSbject);
+                string strObjAccInsert = "insert into sy_obj_acc(af_row_id, role_id, object_id, [read], [create], edit, [delete], created_by, created_at, modified_at, modified_by,owner_id) values(@af_row_id,@role_id,@object_id,1,1,1,1,@created_by,@created_at,@modified_at,@modified_by,@owner_id)";
+                SqlCommand cmdObjAccInsert = new SqlCommand(strObjAccInsert);
+                cmdObjAccInsert.Parameters.AddWithValue("@af_row_id", screenReader.getHashKey());
+                cmdObjAccInsert.Parameters.AddWithValue("@role_id", HttpContext.Current.Session["roleid"].ToString());
+                cmdObjAccInsert.Parameters.AddWithValue("@object_id", obj_id.Value);
+                AddAuditParameters(cmdObjAccInsert);
 
-                string strSbject1 = "insert into sy_rol_acc(af_row_id, role_id, menu_id, is_accessible, created_by, created_at, modified_at, modified_by,owner_id) values(@af_row_id,@role_id," + MENUID + ",1,@created_by,@created_at,@modified_at,@modified_by,@owner_id)";
-                SqlCommand cmdSbject1 = new SqlCommand(strSbject1);
-                cmdSbject1.Parameters.AddWithValue("@af_row_id", screenReader.getHashKey());
-                cmdSbject1.Parameters.AddWithValue("@role_id", HttpContext.Current.Session["roleid"].ToString());
-                AddAuditParameters(cmdSbject1);
+                string strRolAccInsert = "insert into sy_rol_acc(af_row_id, role_id, menu_id, is_accessible, created_by, created_at, modified_at, modified_by,owner_id) values(@af_row_id,@role_id," + MENUID + ",1,@created_by,@created_at,@modified_at,@modified_by,@owner_id)";
+                SqlCommand cmdRolAccInsert = new SqlCommand(strRolAccInsert);
+                cmdRolAccInsert.Parameters.AddWithValue("@af_row_id", screenReader.getHashKey());
+                cmdRolAccInsert.Parameters.AddWithValue("@role_id", HttpContext.Current.Session["roleid"].ToString());
+                AddAuditParameters(cmdRolAccInsert);
 
-                hdd.ExecuteCmdObjs(new ArrayList(new object[] { cmdSbject, cmdInsert, cmdSbject1 }));
+                hdd.ExecuteCmdObjs(new ArrayList(new object[] { cmdObjAccInsert, cmdInsert, cmdRolAccInsert }));
 
             }
             hdd = null;
@@ -486,8 +483,8 @@ public partial class app_frame_Default2 : System.Web.UI.Page, System.Web.Session
         DataTable dt = null;
         try
         {
-            string owner = hdd.GetColumnValue("select mem_value3 from sy_acr_mem where acr_id = 'cee69885ce44589c' and mem_id = 'owner_id'");
-            bindcontrol.Bind(owner, ddownerid, ref dt);
+            string ownerBindId = hdd.GetColumnValue("select mem_value3 from sy_acr_mem where acr_id = 'cee69885ce44589c' and mem_id = 'owner_id'");
+            bindcontrol.Bind(ownerBindId, ddownerid, ref dt);
             if (ddownerid.Items.FindByValue("") == null)
             {
                 ddownerid.Items.Insert(0, "");
@@ -583,8 +580,7 @@ public partial class app_frame_Default2 : System.Web.UI.Page, System.Web.Session
         try
         {
             security objsecurity = new security();
-            bool isperm = false;
-            isperm = objsecurity.getRightsForMRUObjects(HttpContext.Current.Request.QueryString["pgs_id"].ToString(), "change_owner");
+            bool isperm = objsecurity.getRightsForMRUObjects(HttpContext.Current.Request.QueryString["pgs_id"].ToString(), "change_owner");
 
             if (isperm == false)
             {
@@ -613,11 +609,9 @@ public partial class app_frame_Default2 : System.Web.UI.Page, System.Web.Session
 
         BindControl bind = new BindControl();
 
-        DataSet ds = new DataSet();
-
         string strsql = bind.GetBindSql("92");
 
-        ds = database.GetDataset(strsql);
+        DataSet ds = database.GetDataset(strsql);
 
         if (ds != null)
         {
