@@ -20,7 +20,6 @@ public partial class app_frame_Default2 : System.Web.UI.Page, IRequiresSessionSt
         bool bln_row_done = false;
         database = new HDDatabase();
         dynamicDisplay = new DynamicDisplayI();
-        Control myControl = dynamicDisplay.FindControl(this.frmObj.Controls, "dd_section_name");
         HtmlTable div_tbl_cont = (HtmlTable)dynamicDisplay.FindControl(this.frmObj.Controls, "div_tbl_cont");
         HtmlTable div_tbl_adv = (HtmlTable)dynamicDisplay.FindControl(this.frmObj.Controls, "div_tbl_adv");
         HtmlTableRow trobj = new HtmlTableRow();
@@ -54,7 +53,6 @@ public partial class app_frame_Default2 : System.Web.UI.Page, IRequiresSessionSt
 
                 case "HC":
                     //If it is a Hidden control then place it within a tablecell 
-                    tdobj = new HtmlTableCell();
                     tdobj = new HtmlTableCell();
                     HiddenField hiddenobj = new HiddenField();
                     hiddenobj.ID = controlarr[i, 1].ToString();
@@ -259,11 +257,11 @@ public partial class app_frame_Default2 : System.Web.UI.Page, IRequiresSessionSt
         }
         dd.Style.Add("display", "none");
 
-        HtmlInputText hit = new HtmlInputText();
-        hit.Attributes["class"] = "controlfont";
-        hit.ID = "Tags";
-        hit.MaxLength = 50;
-        divhtcObj.Controls.Add(hit);
+        HtmlInputText txtTags = new HtmlInputText();
+        txtTags.Attributes["class"] = "controlfont";
+        txtTags.ID = "Tags";
+        txtTags.MaxLength = 50;
+        divhtcObj.Controls.Add(txtTags);
     }
     /// <summary>
     /// Creates and loads the hidden controls dynamically from the array to respective div sections.
@@ -275,35 +273,31 @@ public partial class app_frame_Default2 : System.Web.UI.Page, IRequiresSessionSt
         //Cast the uppage 
         HtmlInputHidden hidpage = (HtmlInputHidden)dynamicDisplay.FindControl(this.frmObj.Controls, "update_page");
 
-        string strFormat;
-        strFormat = hidpage.Value;
+        string strPage = hidpage.Value;
         int intCurrentCount = 0;
         if (!bln_update)
         {
-            HtmlInputHidden hidsys = (HtmlInputHidden)dynamicDisplay.FindControl(this.frmObj.Controls, "_sys" + strFormat + "_RowCount");
-            int rwCount = hidsys.Value == "" ? 1 : Convert.ToInt32(hidsys.Value);
-            intCurrentCount = rwCount;
+            HtmlInputHidden hidsys = (HtmlInputHidden)dynamicDisplay.FindControl(this.frmObj.Controls, "_sys" + strPage + "_RowCount");
+            intCurrentCount = hidsys.Value == "" ? 1 : Convert.ToInt32(hidsys.Value);
         }
         else
         {
-            HtmlInputHidden hidsys = (HtmlInputHidden)dynamicDisplay.FindControl(this.frmObj.Controls, "updatecount_" + strFormat);
+            HtmlInputHidden hidsys = (HtmlInputHidden)dynamicDisplay.FindControl(this.frmObj.Controls, "updatecount_" + strPage);
             intCurrentCount = hidsys.Value == "" ? 1 : Convert.ToInt32(hidsys.Value);
         }
 
-        HtmlTable objpage = (HtmlTable)dynamicDisplay.FindControl(this.frmObj.Controls, "tblDynamicGrid");
-        HiddenField hiddenobj = new HiddenField();
+        HiddenField hiddenobj;
         string strHTType = "";
 
         for (int i = 0; i <= this.controlarr.GetUpperBound(0); i++)
         {
-            hiddenobj = new HiddenField();
             if (!bln_update)
             {
-                hiddenobj = (HiddenField)dynamicDisplay.FindControl(this.frmObj.Controls, strFormat + controlarr[i, 1].ToString() + intRowCnt);
+                hiddenobj = (HiddenField)dynamicDisplay.FindControl(this.frmObj.Controls, strPage + controlarr[i, 1].ToString() + intRowCnt);
             }
             else
             {
-                hiddenobj = (HiddenField)dynamicDisplay.FindControl(this.frmObj.Controls, strFormat + controlarr[i, 1].ToString() + intCurrentCount);
+                hiddenobj = (HiddenField)dynamicDisplay.FindControl(this.frmObj.Controls, strPage + controlarr[i, 1].ToString() + intCurrentCount);
             }
             strHTType = controlarr[i, 0].ToString();
 
@@ -317,20 +311,17 @@ public partial class app_frame_Default2 : System.Web.UI.Page, IRequiresSessionSt
 
                 case "TB":
 
-                    TextBox txtobj = new TextBox();
-                    txtobj = (TextBox)dynamicDisplay.FindControl(this.frmObj.Controls, controlarr[i, 1].ToString());
+                    TextBox txtobj = (TextBox)dynamicDisplay.FindControl(this.frmObj.Controls, controlarr[i, 1].ToString());
                     hiddenobj.Value = txtobj.Text;
 
                     if (i == 0)
                     {
-                        Label lblobj = new Label();
-                        lblobj = (Label)dynamicDisplay.FindControl(this.frmObj.Controls, strFormat + "lbl_control" + intCurrentCount);
+                        Label lblobj = (Label)dynamicDisplay.FindControl(this.frmObj.Controls, strPage + "lbl_control" + intCurrentCount);
                         lblobj.Text = Context.Server.HtmlEncode(txtobj.Text);
                     }
                     if (controlarr[i, 1].ToString() == "txt_size")
                     {
-                        Label lblobj = new Label();
-                        lblobj = (Label)dynamicDisplay.FindControl(this.frmObj.Controls, strFormat + "lbl_size" + intCurrentCount);
+                        Label lblobj = (Label)dynamicDisplay.FindControl(this.frmObj.Controls, strPage + "lbl_size" + intCurrentCount);
                         lblobj.Text = Context.Server.HtmlEncode(txtobj.Text);
                     }
                     txtobj.Text = "";
@@ -338,20 +329,18 @@ public partial class app_frame_Default2 : System.Web.UI.Page, IRequiresSessionSt
                     break;
 
                 case "CB":
-                    CheckBox chkobj = new CheckBox();
-                    chkobj = (CheckBox)dynamicDisplay.FindControl(this.frmObj.Controls, controlarr[i, 1].ToString());
+                    CheckBox chkobj = (CheckBox)dynamicDisplay.FindControl(this.frmObj.Controls, controlarr[i, 1].ToString());
                     hiddenobj.Value = chkobj.Checked.ToString();
                     chkobj.Checked = false;
                     break;
 
                 case "DD":
-                    DropDownList ddlobj = new DropDownList();
-                    ddlobj = (DropDownList)dynamicDisplay.FindControl(this.frmObj.Controls, controlarr[i, 1].ToString());
+                    DropDownList ddlobj = (DropDownList)dynamicDisplay.FindControl(this.frmObj.Controls, controlarr[i, 1].ToString());
 
                     if (controlarr[i, 1].ToString() == "dd_section_name")
                     {
-                        HtmlInputText hint = (HtmlInputText)dynamicDisplay.FindControl(this.frmObj.Controls, "Tags");
-                        hiddenobj.Value = hint.Value;
+                        HtmlInputText txtTags = (HtmlInputText)dynamicDisplay.FindControl(this.frmObj.Controls, "Tags");
+                        hiddenobj.Value = txtTags.Value;
                     }
                     else
                     {
@@ -360,14 +349,12 @@ public partial class app_frame_Default2 : System.Web.UI.Page, IRequiresSessionSt
 
                     if (controlarr[i, 1].ToString() == "dd_typeobject")
                     {
-                        Label lblobj = new Label();
-                        lblobj = (Label)dynamicDisplay.FindControl(this.frmObj.Controls, strFormat + "lbl_objecttype" + intCurrentCount);
+                        Label lblobj = (Label)dynamicDisplay.FindControl(this.frmObj.Controls, strPage + "lbl_objecttype" + intCurrentCount);
                         lblobj.Text = ddlobj.SelectedValue;
                     }
                     if (controlarr[i, 1].ToString() == "dd_datatype")
                     {
-                        Label lblobj = new Label();
-                        lblobj = (Label)dynamicDisplay.FindControl(this.frmObj.Controls, strFormat + "lbl_datatype" + intCurrentCount);
+                        Label lblobj = (Label)dynamicDisplay.FindControl(this.frmObj.Controls, strPage + "lbl_datatype" + intCurrentCount);
                         lblobj.Text = ddlobj.SelectedValue;
                     }
                     break;
@@ -399,9 +386,8 @@ public partial class app_frame_Default2 : System.Web.UI.Page, IRequiresSessionSt
                 obj_id.Value = "ob_" + GenerateID(txtpsid.Text);
                 obj_bu_id.Value = "bu_" + GenerateID(txtpsid.Text);
 
-                string strTble;
-                strTble = database.GetColumnValue("sy_pgs", "pageset_id", "pageset_id = '" + Context.Server.HtmlEncode(GenerateID(txtpsname.Text).Replace("'", "''")) + "'");
-                if (strTble.Trim().Length > 0)
+                string strExistingId = database.GetColumnValue("sy_pgs", "pageset_id", "pageset_id = '" + Context.Server.HtmlEncode(GenerateID(txtpsname.Text).Replace("'", "''")) + "'");
+                if (strExistingId.Trim().Length > 0)
                 {
                     lbl_pageid.Text = "Page already exists! ";
                     e.Cancel = true;
