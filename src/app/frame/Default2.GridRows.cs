@@ -21,13 +21,13 @@ public partial class app_frame_Default2 : System.Web.UI.Page
         string sql = "";
         string event_type = "";
         string control_name = "";
-        string control_seq = "";
-        string control_html = "";
+        string control_type = "";
+        string control_bind_id = "";
         string page_event_advanced_type = "";
-        string control_table_id;
-        string control_field;
-        string control_field_value;
-        string control_field_text;
+        string bind_table;
+        string bind_parameter;
+        string bind_value;
+        string bind_text;
         System.Web.UI.WebControls.TextBox TB = new System.Web.UI.WebControls.TextBox();
         ScreenReader SR = new ScreenReader();
         tr = new HtmlTableRow();
@@ -66,10 +66,10 @@ public partial class app_frame_Default2 : System.Web.UI.Page
                         control_name = selvalue + "_child_" + drow[0]["control_attrib_id"].ToString() + "_" + i;
                     }
 
-                    control_seq = drow[0]["control_html"].ToString();
-                    control_html = drow[0]["control_bind_id"].ToString();
+                    control_type = drow[0]["control_html"].ToString();
+                    control_bind_id = drow[0]["control_bind_id"].ToString();
 
-                    switch (control_seq.ToUpper())
+                    switch (control_type.ToUpper())
                     {
                         case "DA":
                         case "DT":
@@ -142,32 +142,32 @@ public partial class app_frame_Default2 : System.Web.UI.Page
                             tr.Controls.Add(tc);
                             break;
                         case "DD":
-                            control_field = "";
-                            control_field_value = "";
-                            control_field_text = "";
-                            control_table_id = "";
+                            bind_parameter = "";
+                            bind_value = "";
+                            bind_text = "";
+                            bind_table = "";
 
                             sql = "";
 
                             System.Web.UI.WebControls.DropDownList DDL = new System.Web.UI.WebControls.DropDownList();
-                            if (control_html.Trim() != "")
+                            if (control_bind_id.Trim() != "")
                             {
                                 if (drow[0]["control_attrib_id"].ToString().ToLower() == "display_att")
                                 {
                                 }
                                 else
                                 {
-                                    control_table_id = database.GetColumnValue("sy_bnd", "bind_table", "bind_id = " + control_html);
-                                    control_field = database.GetColumnValue("sy_bnd", "bind_parameter", "bind_id = " + control_html);
-                                    control_field_value = database.GetColumnValue("sy_bnd", "bind_value", "bind_id = " + control_html);
-                                    control_field_text = database.GetColumnValue("sy_bnd", "bind_text", "bind_id = " + control_html);
+                                    bind_table = database.GetColumnValue("sy_bnd", "bind_table", "bind_id = " + control_bind_id);
+                                    bind_parameter = database.GetColumnValue("sy_bnd", "bind_parameter", "bind_id = " + control_bind_id);
+                                    bind_value = database.GetColumnValue("sy_bnd", "bind_value", "bind_id = " + control_bind_id);
+                                    bind_text = database.GetColumnValue("sy_bnd", "bind_text", "bind_id = " + control_bind_id);
 
-                                    sql = "Select " + control_field_text + " as Field ," + control_field_value + " as Value from " + control_table_id;
-                                    if (control_field != "")
+                                    sql = "Select " + bind_text + " as Field ," + bind_value + " as Value from " + bind_table;
+                                    if (bind_parameter != "")
                                     {
-                                        sql = sql + " where " + control_field;
+                                        sql = sql + " where " + bind_parameter;
                                     }
-                                    sql = sql + " order by " + control_field_text;
+                                    sql = sql + " order by " + bind_text;
 
                                     if (checkInArrayList(false, drow[0]["control_attrib_id"].ToString().ToLower()))
                                     {
@@ -539,10 +539,7 @@ public partial class app_frame_Default2 : System.Web.UI.Page
 
     private void ddlchildObj_SelectedIndexChanged(object sender, System.EventArgs e)
     {
-        System.Web.UI.WebControls.DropDownList Source;
-
-        Source = new System.Web.UI.WebControls.DropDownList();
-        Source = (System.Web.UI.WebControls.DropDownList)sender;
+        System.Web.UI.WebControls.DropDownList Source = (System.Web.UI.WebControls.DropDownList)sender;
         System.Web.UI.WebControls.DropDownList DD = (System.Web.UI.WebControls.DropDownList)dynamicDisplay.FindControl(frmObj.Controls, Source.SkinID + "_child_display_att_" + Source.ID.Substring(Source.ID.LastIndexOf("_") + 1));
         DD.Items.Clear();
         DataTable dtx;
