@@ -17,7 +17,7 @@ public partial class app_frame_Default2 : System.Web.UI.Page
     {
         database = new HDDatabase();
         string strsql = "";
-        DataTable dtpagemodes = new DataTable();
+        DataTable dtpagemodes;
         strsql = "select spm.af_row_id , spm.mode , spmf.field ,spmf.field_type,spmf.af_row_id as modefieldsrowid from sy_pgs_mode spm inner join sy_pgs_mode_fields spmf on" +
                 " spm.af_row_id = spmf.mode_id where spm.pageset_id = '" + ps_rowkey.Value.Replace("'", "''") + "' and spm.mode = 'TV'";
         dtpagemodes = database.GetDataTable(strsql);
@@ -57,11 +57,11 @@ public partial class app_frame_Default2 : System.Web.UI.Page
         dtpagemodes = database.GetDataTable(strsql);
         if (dtpagemodes.Rows.Count > 0)
         {
-            DataRow[] drtvvalues = dtpagemodes.Select("mode = 'CV'");
-            if (drtvvalues.Length > 0)
+            DataRow[] drcvvalues = dtpagemodes.Select("mode = 'CV'");
+            if (drcvvalues.Length > 0)
             {
                 chkCategoryValue.Checked = true;
-                foreach (DataRow row in drtvvalues)
+                foreach (DataRow row in drcvvalues)
                 {
                     if (row["field_type"].ToString() == "GROUPING")
                     {
@@ -208,7 +208,6 @@ public partial class app_frame_Default2 : System.Web.UI.Page
 
             if (GlobalValues.loadeventwizard)
             {
-                dtaData = new DataTable();
                 dtaData = dsePageInputInfo.Tables[eventPageTableName].Clone();
                 DataRow[] foundRows;
                 foundRows = dsePageInputInfo.Tables[eventPageTableName].Select();
@@ -245,7 +244,6 @@ public partial class app_frame_Default2 : System.Web.UI.Page
             tblcttables.EnableViewState = false;
             tblcttables.Width = "100%";
             int rownum = 1;
-            TextBox tbchildpg = new TextBox();
             HtmlTableRow pgchildtablerow = new HtmlTableRow();
 
             HtmlTableCell pgchildcell = new HtmlTableCell();
@@ -337,29 +335,29 @@ public partial class app_frame_Default2 : System.Web.UI.Page
             lbl_page.CssClass = "controlLabelfont";
             td_page.Controls.Add(lbl_page);
 
-            TextBox txtPageName = new TextBox();
-            txtPageName.ID = "pg_name_event" + pagelistItem.Value;
-            txtPageName.Text = txtpsname.Text;
-            txtPageName.CssClass = "defaultFont";
-            txtPageName.Enabled = false;
-            txtPageName.Font.Size = FontUnit.Point(8);
-            td_page.Controls.Add(txtPageName);
+            TextBox txtEventPageName = new TextBox();
+            txtEventPageName.ID = "pg_name_event" + pagelistItem.Value;
+            txtEventPageName.Text = txtpsname.Text;
+            txtEventPageName.CssClass = "defaultFont";
+            txtEventPageName.Enabled = false;
+            txtEventPageName.Font.Size = FontUnit.Point(8);
+            td_page.Controls.Add(txtEventPageName);
 
 
             if (dynamicDisplay.FindControl(frmObj.Controls, "_sys" + pagelistItem.Value + "_EventRowCount") == null)
             {
-                HtmlInputHidden hdntextbox1 = new HtmlInputHidden();
-                hdntextbox1.ID = "_sys" + pagelistItem.Value + "_EventRowCount";
-                hdntextbox1.Value = dtaData.Rows.Count.ToString();
-                td_page.Controls.Add(hdntextbox1);
+                HtmlInputHidden hdnEventRowCount = new HtmlInputHidden();
+                hdnEventRowCount.ID = "_sys" + pagelistItem.Value + "_EventRowCount";
+                hdnEventRowCount.Value = dtaData.Rows.Count.ToString();
+                td_page.Controls.Add(hdnEventRowCount);
             }
             tr_page.Controls.Add(td_page);
             if (dynamicDisplay.FindControl(frmObj.Controls, "_sys" + pagelistItem.Value + "_EventDelCount") == null)
             {
-                HtmlInputHidden hdntextbox = new HtmlInputHidden();
-                hdntextbox.ID = "_sys" + pagelistItem.Value + "_EventDelCount";
-                hdntextbox.Value = "0";
-                td_page.Controls.Add(hdntextbox);
+                HtmlInputHidden hdnEventDelCount = new HtmlInputHidden();
+                hdnEventDelCount.ID = "_sys" + pagelistItem.Value + "_EventDelCount";
+                hdnEventDelCount.Value = "0";
+                td_page.Controls.Add(hdnEventDelCount);
             }
 
             tr_page.Controls.Add(td_page);
