@@ -37,19 +37,18 @@ public partial class app_frame_Default2 : System.Web.UI.Page
         HtmlTableCell td;
         HtmlTableRow tr;
         int x, i, j;
-        HtmlTableRow rowHint, clientSideRowHint;
+        HtmlTableRow rowHint, trControl;
 
         HtmlTableCell tdHint;
-        HtmlTable tableHinter;
+        HtmlTable tblToolbar;
         TextBox txtTextBox;
         CheckBox chkCheckBox;
-        Label lblDescription;
         Image img;
         HtmlInputHidden hdn;
-        string bln_section;
+        string strChecked;
         Label lblAddcontrol;
-        int _noRows;
-        HtmlInputHidden hdnRowCount,hdnDelCount,hdnUpdateCount;
+        int rowCount;
+        HtmlInputHidden hdnRowCount,hdnDelCount;
 
         HtmlTable tblDynamic = (HtmlTable)dynamicDisplay.FindControl(frmObj.Controls, "tblDynamicGrid");
         tblDynamic.Controls.Clear();
@@ -162,7 +161,6 @@ public partial class app_frame_Default2 : System.Web.UI.Page
             tbl.Width = "100%";
             x = 1;
 
-            TextBox tb = new TextBox();
             tbl.CellPadding = 0;
             tbl.CellSpacing = 0;
 
@@ -197,27 +195,25 @@ public partial class app_frame_Default2 : System.Web.UI.Page
             int del = 0;
             foreach (DataRow dr in dtaData.Rows)
             {
-                tr = new HtmlTableRow();
-                td = new HtmlTableCell();
 
                 if (intDelCnt != x || intDelCnt.ToString().Length <= 0)
                 {
                     int _rowColor;
                     _rowColor = (tbl.Rows.Count + 1 + del) % 2;
                     del = 0;
-                    clientSideRowHint = GetRowWizard(dtaData, dtControl, li.Value, i, dr, false);
-                    if (!clientSideRowHint.Visible)
+                    trControl = GetRowWizard(dtaData, dtControl, li.Value, i, dr, false);
+                    if (!trControl.Visible)
                     {
                         del = 1;
                     }
-                    clientSideRowHint.VAlign = "middle";
-                    clientSideRowHint.Height = "20";
-                    clientSideRowHint.ID = "tblgrdDynamictr_" + i;
-                    clientSideRowHint.Attributes.Add("Class", "Grid_Row" + _rowColor);
-                    clientSideRowHint.Attributes.Add("onMouseOver", "this.className='Grid_Scroll_BG'");
-                    clientSideRowHint.Attributes.Add("onMouseOut", "this.className='Grid_Row" + _rowColor + "'");
+                    trControl.VAlign = "middle";
+                    trControl.Height = "20";
+                    trControl.ID = "tblgrdDynamictr_" + i;
+                    trControl.Attributes.Add("Class", "Grid_Row" + _rowColor);
+                    trControl.Attributes.Add("onMouseOver", "this.className='Grid_Scroll_BG'");
+                    trControl.Attributes.Add("onMouseOut", "this.className='Grid_Row" + _rowColor + "'");
 
-                    tbl.Rows.Add(clientSideRowHint);
+                    tbl.Rows.Add(trControl);
                     i++;
 
                 }
@@ -226,7 +222,7 @@ public partial class app_frame_Default2 : System.Web.UI.Page
             }
             rowHint = new HtmlTableRow();
             tdHint = new HtmlTableCell();
-            tableHinter = new HtmlTable();
+            tblToolbar = new HtmlTable();
             rowHint.ID = "hd_" + Server.HtmlEncode(li.Text);
 
             //addctr
@@ -250,7 +246,7 @@ public partial class app_frame_Default2 : System.Web.UI.Page
             rowHint.Controls.Add(tdHint);
             rowHint.Align = "left";
             rowHint.VAlign = "middle";
-            tableHinter.Controls.Add(rowHint);
+            tblToolbar.Controls.Add(rowHint);
 
             //add row
 
@@ -303,15 +299,15 @@ public partial class app_frame_Default2 : System.Web.UI.Page
             chkCheckBox.ToolTip = "Captions for 1st row only";
             if (dsePageInputInfo.Tables.Count > 0)
             {
-                bln_section = dsePageInputInfo.Tables["p_pg"].Rows[0]["first_row_caption_only"].ToString();
+                strChecked = dsePageInputInfo.Tables["p_pg"].Rows[0]["first_row_caption_only"].ToString();
             }
             else
             {
-                bln_section = database.GetColumnValue("sy_pg", "first_row_caption_only", "page_id = '" + li.Value.Replace("'", "''") + "'");
+                strChecked = database.GetColumnValue("sy_pg", "first_row_caption_only", "page_id = '" + li.Value.Replace("'", "''") + "'");
             }
-            if (bln_section.Length > 0)
+            if (strChecked.Length > 0)
             {
-                chkCheckBox.Checked = Boolean.Parse(bln_section);
+                chkCheckBox.Checked = Boolean.Parse(strChecked);
             }
             else
             {
@@ -328,15 +324,15 @@ public partial class app_frame_Default2 : System.Web.UI.Page
             chkCheckBox.ToolTip = "Multiple record page";
             if (dsePageInputInfo.Tables.Count > 0)
             {
-                bln_section = dsePageInputInfo.Tables["p_pg"].Rows[0]["multiple_recs_page"].ToString();
+                strChecked = dsePageInputInfo.Tables["p_pg"].Rows[0]["multiple_recs_page"].ToString();
             }
             else
             {
-                bln_section = database.GetColumnValue("sy_pg", "multiple_recs_page", "page_id = '" + li.Value.Replace("'", "''") + "'");
+                strChecked = database.GetColumnValue("sy_pg", "multiple_recs_page", "page_id = '" + li.Value.Replace("'", "''") + "'");
             }
-            if (bln_section.Length > 0)
+            if (strChecked.Length > 0)
             {
-                chkCheckBox.Checked = Boolean.Parse(bln_section);
+                chkCheckBox.Checked = Boolean.Parse(strChecked);
             }
             else
             {
@@ -353,7 +349,7 @@ public partial class app_frame_Default2 : System.Web.UI.Page
             hdn.Attributes.Add("runat", "server");
             if (frmObj.Page.Request.Form["ctl00$ContentPlaceHolder3$pagewizard$rowcount_" + li.Value] != null)
             {
-                hdn.Value = frmObj.Page.Request.Form["ctl00$ContentPlaceHolder3$pagewizard$rowcount_" + li.Value].ToString(); ;
+                hdn.Value = frmObj.Page.Request.Form["ctl00$ContentPlaceHolder3$pagewizard$rowcount_" + li.Value].ToString();
             }
             tdHint.Controls.Add(hdn);
 
@@ -374,10 +370,10 @@ public partial class app_frame_Default2 : System.Web.UI.Page
             tdHint.Controls.Add(hdn);
             if (dynamicDisplay.FindControl(frmObj.Controls, "_sys" + li.Value + "_RowCount") == null)
             {
-                _noRows = dtaData.Rows.Count;
+                rowCount = dtaData.Rows.Count;
                 hdnRowCount = new HtmlInputHidden();
                 hdnRowCount.ID = "_sys" + li.Value + "_RowCount";
-                hdnRowCount.Value = _noRows.ToString();
+                hdnRowCount.Value = rowCount.ToString();
                 tdHint.Controls.Add(hdnRowCount);
             }
 
@@ -395,7 +391,7 @@ public partial class app_frame_Default2 : System.Web.UI.Page
 
             tr = new HtmlTableRow();
             td = new HtmlTableCell();
-            td.Controls.Add(tableHinter);
+            td.Controls.Add(tblToolbar);
             tr.Controls.Add(td);
             tblDynamic.Controls.Add(tr);
 
@@ -433,10 +429,7 @@ public partial class app_frame_Default2 : System.Web.UI.Page
         HtmlTableRow tr;
         int x;
         Label lbl;
-        HtmlTable tableHinter;
-        HtmlTableRow rowHint;
-        HtmlTableCell tdHint;
-        Label lblAttributeName;
+        HtmlTable tblToolbar;
         TextBox txtTextBox;
         ImageButton imgWizard;
         LinkButton lkBtn;
@@ -467,7 +460,6 @@ public partial class app_frame_Default2 : System.Web.UI.Page
 
             if (GlobalValues.loadchildwizard)
             {
-                dtaData = new DataTable();
                 dtaData = dseObjectInputInfo.Tables[strPageID].Clone();
                 DataRow[] rows = dseObjectInputInfo.Tables[strPageID].Select();
                 for (int d = 0; d < rows.Length; d++)
@@ -505,9 +497,7 @@ public partial class app_frame_Default2 : System.Web.UI.Page
             tbl.Width = "100%";
             x = 1;
 
-            TextBox tb = new TextBox();
             tr = new HtmlTableRow();
-            td = new HtmlTableCell();
             foreach (DataColumn dc in dtaData.Columns)
             {
                 lbl = new Label();
@@ -538,15 +528,13 @@ public partial class app_frame_Default2 : System.Web.UI.Page
             }
             foreach (DataRow dr in dtaData.Rows)
             {
-                tr = new HtmlTableRow();
-                td = new HtmlTableCell();
                 tbl.Rows.Add(GetRow(dtaData, dtControl, li.Value, x, dr, false));
                 x++;
             }
-            tableHinter = new HtmlTable();
-            HtmlTableRow rowHint1 = new HtmlTableRow();
-            HtmlTableCell tdHint1 = new HtmlTableCell();
-            rowHint1.ID = "hd_child" + li.Text;
+            tblToolbar = new HtmlTable();
+            HtmlTableRow rowHint = new HtmlTableRow();
+            HtmlTableCell tdHint = new HtmlTableCell();
+            rowHint.ID = "hd_child" + li.Text;
 
             imgWizard = new ImageButton();
             imgWizard.ID = "child_" + li.Value;
@@ -554,67 +542,67 @@ public partial class app_frame_Default2 : System.Web.UI.Page
             imgWizard.ToolTip = "Add Master Control";
             imgWizard.Font.Size = FontUnit.Point(8);
             imgWizard.OnClientClick = "javascript:AddChildRowValue('" + HttpUtility.JavaScriptStringEncode(li.Value) + "');";
-            imgWizard.Click += new ImageClickEventHandler(@tblbtn_Click);
-            tdHint1.Controls.Add(imgWizard);
-            rowHint1.Controls.Add(tdHint1);
-            tdHint1 = new HtmlTableCell();
+            imgWizard.Click += new ImageClickEventHandler(tblbtn_Click);
+            tdHint.Controls.Add(imgWizard);
+            rowHint.Controls.Add(tdHint);
+            tdHint = new HtmlTableCell();
             lkBtn = new LinkButton();
             lkBtn.Text = "Add Master Control";
             lkBtn.CssClass = "defaultFont";
             lkBtn.Font.Size = FontUnit.Point(8);
             lkBtn.Attributes.Add("onclick", "AddChildRowValue('" + HttpUtility.JavaScriptStringEncode(li.Value) + "');");
-            lkBtn.Click += new EventHandler(@lk_btn_Click);
-            tdHint1.Controls.Add(lkBtn);
-            tdHint1.VAlign = "middle";
-            rowHint1.Controls.Add(tdHint1);
-            rowHint1.Align = "left";
-            rowHint1.VAlign = "middle";
-            tableHinter.Controls.Add(rowHint1);
+            lkBtn.Click += new EventHandler(lk_btn_Click);
+            tdHint.Controls.Add(lkBtn);
+            tdHint.VAlign = "middle";
+            rowHint.Controls.Add(tdHint);
+            rowHint.Align = "left";
+            rowHint.VAlign = "middle";
+            tblToolbar.Controls.Add(rowHint);
 
-            rowHint1 = new HtmlTableRow();
-            tdHint1 = new HtmlTableCell();
+            rowHint = new HtmlTableRow();
+            tdHint = new HtmlTableCell();
 
             Label lblPage = new Label();
             lblPage.ID = "Lbl_Name_Child" + li.Value;
             lblPage.Text = " Page name ";
             lblPage.CssClass = "controllabelfont";
-            tdHint1.Controls.Add(lblPage);
+            tdHint.Controls.Add(lblPage);
 
             txtTextBox = new TextBox();
             txtTextBox.ID = "pg_name_child" + li.Value;
             txtTextBox.Text = txtpsname.Text;
             txtTextBox.Enabled = false;
             txtTextBox.CssClass = "controlfont";
-            tdHint1.Controls.Add(txtTextBox);
+            tdHint.Controls.Add(txtTextBox);
 
             if (dynamicDisplay.FindControl(frmObj.Controls, "_sys" + li.Value + "_ChildRowCount") == null)
             {
                 hdnChild = new HtmlInputHidden();
                 hdnChild.ID = "_sys" + li.Value + "_ChildRowCount";
                 hdnChild.Value = dtaData.Rows.Count.ToString();
-                tdHint1.Controls.Add(hdnChild);
+                tdHint.Controls.Add(hdnChild);
             }
-            rowHint1.Controls.Add(tdHint1);
+            rowHint.Controls.Add(tdHint);
 
             if (dynamicDisplay.FindControl(frmObj.Controls, "_sys" + li.Value + "_ChildDelCount") == null)
             {
                 hdnChildDel = new HtmlInputHidden();
                 hdnChildDel.ID = "_sys" + li.Value + "_ChildDelCount";
                 hdnChildDel.Value = "0";
-                tdHint1.Controls.Add(hdnChildDel);
+                tdHint.Controls.Add(hdnChildDel);
             }
-            rowHint1.Controls.Add(tdHint1);
+            rowHint.Controls.Add(tdHint);
 
-            tableHinter.Border = 0;
+            tblToolbar.Border = 0;
             tbl.Border = 0;
-            tableHinter.CellPadding = 4;
-            tableHinter.CellSpacing = 0;
+            tblToolbar.CellPadding = 4;
+            tblToolbar.CellSpacing = 0;
             tbl.CellSpacing = 0;
             tbl.CellPadding = 0;
 
             tr = new HtmlTableRow();
             td = new HtmlTableCell();
-            td.Controls.Add(tableHinter);
+            td.Controls.Add(tblToolbar);
             tr.Controls.Add(td);
             tblDynamic.Controls.Add(tr);
 
@@ -623,7 +611,7 @@ public partial class app_frame_Default2 : System.Web.UI.Page
             td.Controls.Add(tbl);
             tr.Controls.Add(td);
 
-            tblDynamic.Controls.Add(rowHint1);
+            tblDynamic.Controls.Add(rowHint);
 
 
             tblDynamic.Controls.Add(tr);
