@@ -22,22 +22,14 @@ public partial class app_frame_Default2 : System.Web.UI.Page
         ScreenReader sr = new ScreenReader();
         int q;
         int r;
-        ListItem li;
         int z;
         HtmlTable tabl;
         HiddenField hdn;
-        int v;
-        TextBox txt;
-        CheckBox cb;
-        CheckBox cbdisp;
-        ListItem lis;
-        int y;
         HtmlTable tblsrh;
         HiddenField hdplsrh;
         int w;
         int x;
-        ListItem liSrh;
-        HiddenField hdnrul;
+        HiddenField hdnList;
         string sSeq;
         HiddenField hdnprmFld;
         HiddenField hdnchlFld;
@@ -57,11 +49,8 @@ public partial class app_frame_Default2 : System.Web.UI.Page
 
                     if (strrowtype == "p_dobj")
                     {
-                        r = 0;
                         foreach (ListItem li_Variable in SelChildPage.Items)
                         {
-                            r++;
-                            TextBox txtName = (TextBox)dynamicDisplay.FindControl(frmObj.Controls, "pg_name" + li_Variable.Value);
                             dtrNewRow = dseObj.Tables[strrowtype].NewRow();
                             dtrNewRow["object_id"] = obj_id.Value;
                             dtrNewRow["object_name"] = txtpsname.Text;
@@ -82,7 +71,6 @@ public partial class app_frame_Default2 : System.Web.UI.Page
                         {
                             z = 0;
                             tabl = (HtmlTable)dynamicDisplay.FindControl(frmObj.Controls, "tbl_" + li_Variable.Value);
-                            TextBox txtName = (TextBox)dynamicDisplay.FindControl(frmObj.Controls, "pg_name" + li_Variable.Value);
                             foreach (HtmlTableRow row in tabl.Rows)
                             {
                                 if (z < (tabl.Rows.Count - 1))
@@ -143,7 +131,6 @@ public partial class app_frame_Default2 : System.Web.UI.Page
                         dseObj.Tables[strrowtype].Clear();
                         foreach (ListItem li_Variable in SelChildPage.Items)
                         {
-                            TextBox txtName = (TextBox)dynamicDisplay.FindControl(frmObj.Controls, "pg_name" + li_Variable.Value);
                             TextBox txtcon = (TextBox)dynamicDisplay.FindControl(frmObj.Controls, "Txt_No_Con_" + li_Variable.Value);
                             CheckBox cbmul = (CheckBox)dynamicDisplay.FindControl(frmObj.Controls, "mul_rec" + li_Variable.Value);
                             CheckBox cbdis = (CheckBox)dynamicDisplay.FindControl(frmObj.Controls, "dis_con_" + li_Variable.Value);
@@ -198,7 +185,6 @@ public partial class app_frame_Default2 : System.Web.UI.Page
                         {
                             z = 0;
                             tabl = (HtmlTable)dynamicDisplay.FindControl(frmObj.Controls, "tbl_" + li_Variable.Value);
-                            TextBox txtName = (TextBox)dynamicDisplay.FindControl(frmObj.Controls, "pg_name" + li_Variable.Value);
                             foreach (HtmlTableRow row in tabl.Rows)
                             {
                                 if (z < (tabl.Rows.Count - 1))
@@ -330,7 +316,6 @@ public partial class app_frame_Default2 : System.Web.UI.Page
                         foreach (ListItem li_Variable in SelChildPage.Items)
                         {
                             r++;
-                            TextBox txtName = (TextBox)dynamicDisplay.FindControl(frmObj.Controls, "pg_name" + li_Variable.Value);
 
                             dtrNewRow = dseObj.Tables[strrowtype].NewRow();
                             dtrNewRow["pageset_id"] = ps_rowkey.Value;
@@ -358,15 +343,14 @@ public partial class app_frame_Default2 : System.Web.UI.Page
                         {
                             w = 0;
                             tblsrh = (HtmlTable)dynamicDisplay.FindControl(frmObj.Controls, "tbl_" + li_Variable.Value);
-                            TextBox txtName = (TextBox)dynamicDisplay.FindControl(frmObj.Controls, "pg_name" + li_Variable.Value);
                             foreach (HtmlTableRow row in tblsrh.Rows)
                             {
                                 if (w < (tblsrh.Rows.Count - 1))
                                 {
                                     w++;
-                                    hdnrul = (HiddenField)dynamicDisplay.FindControl(frmObj.Controls, li_Variable.Value + "cb_list" + w);
+                                    hdnList = (HiddenField)dynamicDisplay.FindControl(frmObj.Controls, li_Variable.Value + "cb_list" + w);
                                     hdn = (HiddenField)dynamicDisplay.FindControl(frmObj.Controls, li_Variable.Value + "cb_filter" + w);
-                                    if (hdnrul.Value.ToLower() == "true" || hdn.Value.ToLower() == "true")
+                                    if (hdnList.Value.ToLower() == "true" || hdn.Value.ToLower() == "true")
                                     {
                                         x++;
                                         dtrNewRow = dseObj.Tables[strrowtype].NewRow();
@@ -389,7 +373,7 @@ public partial class app_frame_Default2 : System.Web.UI.Page
                                         hdplsrh = (HiddenField)dynamicDisplay.FindControl(frmObj.Controls, li_Variable.Value + "txt_control_name" + w);
                                         dtrNewRow["search_attrib_name"] = GenerateName(hdplsrh.Value);
 
-                                        dtrNewRow["list_flag"] = hdnrul.Value;
+                                        dtrNewRow["list_flag"] = hdnList.Value;
                                         dtrNewRow["quick_search"] = hdn.Value;
                                         dtrNewRow["af_row_id"] = sr.getHashKey();
 
