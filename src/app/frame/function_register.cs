@@ -131,8 +131,7 @@ public class app_frame_function_register : System.Web.UI.Page
             if (strAF_id == "")
                 return;
             HDDatabase hddb = new HDDatabase();
-            DataSet dsevalue = new DataSet();
-            dsevalue = hddb.GetDataset("select * from my_function_register where af_row_id='" + strAF_id.Replace("'", "''") + "'");
+            DataSet dsevalue = hddb.GetDataset("select * from my_function_register where af_row_id='" + strAF_id.Replace("'", "''") + "'");
             if (dsevalue.Tables.Count > 0 && dsevalue.Tables[0].Rows.Count > 0)
             {
                 p_function_register_af_row_id.Value = strAF_id;
@@ -168,8 +167,7 @@ public class app_frame_function_register : System.Web.UI.Page
             if (strAF_id == "")
                 return;
             HDDatabase hddb = new HDDatabase();
-            DataSet dsevalue = new DataSet();
-            dsevalue = hddb.GetDataset("select * from my_fn_register_child where id='" + strAF_id.Replace("'", "''") + "'");
+            DataSet dsevalue = hddb.GetDataset("select * from my_fn_register_child where id='" + strAF_id.Replace("'", "''") + "'");
             if (dsevalue.Tables.Count > 0 && dsevalue.Tables[0].Rows.Count > 0)
             {
                 int i = 1;
@@ -202,8 +200,7 @@ public class app_frame_function_register : System.Web.UI.Page
             if (strAF_id == "")
                 return;
             HDDatabase hddb = new HDDatabase();
-            DataSet dsevalue = new DataSet();
-            dsevalue = hddb.GetDataset("select * from my_fn_register_child where af_row_id='" + strAF_id.Replace("'", "''") + "'");
+            DataSet dsevalue = hddb.GetDataset("select * from my_fn_register_child where af_row_id='" + strAF_id.Replace("'", "''") + "'");
             if (dsevalue.Tables.Count > 0 && dsevalue.Tables[0].Rows.Count > 0)
             {
                 int i = 0;
@@ -230,8 +227,7 @@ public class app_frame_function_register : System.Web.UI.Page
             if (sPageKey == "")
                 return dt;
             HDDatabase hddb = new HDDatabase();
-            DataSet dsevalue = new DataSet();
-            dsevalue = hddb.GetDataset("select * from my_fn_register_child where id='" + sPageKey.Replace("'", "''") + "'");
+            DataSet dsevalue = hddb.GetDataset("select * from my_fn_register_child where id='" + sPageKey.Replace("'", "''") + "'");
             if (dsevalue.Tables.Count > 0 && dsevalue.Tables[0].Rows.Count > 0)
             {
                 dt = dsevalue.Tables[0];
@@ -250,22 +246,22 @@ public class app_frame_function_register : System.Web.UI.Page
     private string getSeqNumber()
     {
         int i = 0;
-        HDDatabase hDDatabase1 = new HDDatabase();
-        DataSet dataSet1 = hDDatabase1.GetDataset("SELECT max(cast(id as int)+1) AS Count FROM my_function_register");
-        if (dataSet1 == null)
+        HDDatabase hddb = new HDDatabase();
+        DataSet dsevalue = hddb.GetDataset("SELECT max(cast(id as int)+1) AS Count FROM my_function_register");
+        if (dsevalue == null)
             i = 1000;
         else
         {
             try
             {
-                i = Convert.ToInt32(dataSet1.Tables[0].Rows[0]["Count"].ToString());
+                i = Convert.ToInt32(dsevalue.Tables[0].Rows[0]["Count"].ToString());
             }
             catch (System.Exception)
             {
             }
             if (i < 1000) i = i + 1000;
         }
-        hDDatabase1 = null;
+        hddb = null;
         return i.ToString();
     }
     #region EditOperation
@@ -385,7 +381,7 @@ public class app_frame_function_register : System.Web.UI.Page
                 if (ds.Tables[0].Rows.Count > 0)
                 {
                     string textCode = ds.Tables[0].Rows[0]["fn_code"].ToString();
-                    p_function_register_fr_isValidation.Checked = codeHadParameters(textCode);
+                    p_function_register_fr_isValidation.Checked = codeHasReturnValue(textCode);
                 }
             }
             ds = null;
@@ -668,8 +664,7 @@ public class app_frame_function_register : System.Web.UI.Page
             if (ds.Tables[0].Rows.Count > 0)
             {
                 string textCode1 = ds.Tables[0].Rows[0]["fn_code"].ToString();
-                int iPos1 = 0;
-                iPos1 = textCode1.ToLower().IndexOf("function");
+                int iPos1 = textCode1.ToLower().IndexOf("function");
                 textCode = "";
                 if (iPos1 > -1)
                 {
@@ -690,7 +685,7 @@ public class app_frame_function_register : System.Web.UI.Page
                         {
                             try
                             {
-                                textValue = dtPrevious.Select("param_name='" + param.Trim().ToString() + "'")[0]["param_value"].ToString();
+                                textValue = dtPrevious.Select("param_name='" + param.Trim() + "'")[0]["param_value"].ToString();
                                 textValue = " value='" + HttpUtility.HtmlEncode(textValue) + "' ";
                             }
                             catch (Exception) { }
@@ -764,8 +759,7 @@ public class app_frame_function_register : System.Web.UI.Page
             if (ds.Tables[0].Rows.Count > 0)
             {
                 string textCode = ds.Tables[0].Rows[0]["fn_code"].ToString();
-                int iPos = 0;
-                iPos = textCode.ToLower().IndexOf("function");
+                int iPos = textCode.ToLower().IndexOf("function");
                 string functionName = "";
                 if (iPos > -1)
                 {
@@ -773,9 +767,6 @@ public class app_frame_function_register : System.Web.UI.Page
                     functionName = textCode.Substring(iPos).Split('(', '\n')[0];
                     iPos = iPos + functionName.Length;
                     string params1 = iPos < textCode.Length && textCode[iPos] == '(' ? textCode.Substring(iPos + 1, textCode.IndexOf(")", iPos) - iPos - 1) : "";
-                    HtmlTable tblDyn = new HtmlTable();
-                    tblDyn.EnableViewState = true;
-                    tblDyn.ID = "DynamicTable";
                     if (params1.Length > 0)
                     {
                         int i = 0;
@@ -787,7 +778,7 @@ public class app_frame_function_register : System.Web.UI.Page
                             TableCell tcParam = new TableCell();
                             tcParam.ID = "cell1" + i.ToString();
                             tcParam.EnableViewState = true;
-                            tcParam.Controls.Add(getLabel("paramLB" + i.ToString(), param.ToString()));
+                            tcParam.Controls.Add(getLabel("paramLB" + i.ToString(), param));
                             TableCell tcParamValue = new TableCell();
                             tcParamValue.ID = "cell2" + i.ToString();
                             tcParamValue.EnableViewState = true;
@@ -801,7 +792,6 @@ public class app_frame_function_register : System.Web.UI.Page
                             tblParamters.Rows.Add(tr);
                             i++;
                         }
-                        tblDyn.Visible = true;
                         tblParamters.Visible = true;
                     }
                 }
@@ -813,7 +803,7 @@ public class app_frame_function_register : System.Web.UI.Page
         }
 
     }
-    private bool codeHadParameters(string code)
+    private bool codeHasReturnValue(string code)
     {
         if (code.Length < 1)
             return false;
@@ -890,10 +880,9 @@ public class app_frame_function_register : System.Web.UI.Page
         try
         {
             DropDownList d = (DropDownList)sender;
-            string nArr = d.ID;
-            nArr = "paramTB" + nArr.TrimStart("paramDD".ToCharArray());
+            string textBoxId = "paramTB" + d.ID.TrimStart("paramDD".ToCharArray());
             DynamicDisplayI ddi = new DynamicDisplayI();
-            Control c = ddi.FindControl(Form.Controls, nArr);
+            Control c = ddi.FindControl(Form.Controls, textBoxId);
             ddi = null;
             TextBox t = (TextBox)c;
             if (d.SelectedIndex == 0)
@@ -919,8 +908,7 @@ public class app_frame_function_register : System.Web.UI.Page
         d.AutoPostBack = true;
         d.Items.Add(new ListItem("-- Select System Variables --", "-- Select System Variables --"));
         HDDatabase hddb = new HDDatabase();
-        DataSet dsevalue = new DataSet();
-        dsevalue = hddb.GetDataset("Select distinct sy_var_name from sy_var");
+        DataSet dsevalue = hddb.GetDataset("Select distinct sy_var_name from sy_var");
         hddb = null;
         if (dsevalue.Tables.Count > 0)
         {
@@ -942,8 +930,7 @@ public class app_frame_function_register : System.Web.UI.Page
             sb = "<select onchange='javascript:loadSystem(" + count.ToString() + ");' name='" + id + "' id='" + id + "'>";
         sb += ("<option value='-- Select System Variables --'>-- Select System Variables --</option>");
         HDDatabase hddb = new HDDatabase();
-        DataSet dsevalue = new DataSet();
-        dsevalue = hddb.GetDataset("Select distinct sy_var_name from sy_var");
+        DataSet dsevalue = hddb.GetDataset("Select distinct sy_var_name from sy_var");
         hddb = null;
         if (dsevalue.Tables.Count > 0)
         {
@@ -974,7 +961,6 @@ public class app_frame_function_register : System.Web.UI.Page
     private void getpageicons()
     {
         PageIcons picon = new PageIcons();
-        HDDatabase hddb = new HDDatabase();
         try
         {
             string psid = Request.QueryString["pgs_id"].ToString();
@@ -983,7 +969,7 @@ public class app_frame_function_register : System.Web.UI.Page
         catch (Exception err)
         {
             LogWriter.WriteLog("Error :getpageicons() " + err.Message);
-            lblHeader.Text = "<img src=" + PageIcons.strdefaulticon.ToString() + "></img>&nbsp;" + lblHeader.Text;
+            lblHeader.Text = "<img src=" + PageIcons.strdefaulticon + "></img>&nbsp;" + lblHeader.Text;
         }
         finally
         {
@@ -993,8 +979,6 @@ public class app_frame_function_register : System.Web.UI.Page
 
     private void loadOwneridDropDown()
     {
-        HDDatabase hdb = new HDDatabase();
-        BindControl bc = new BindControl();
         try
         {
             #region New Case
@@ -1024,10 +1008,8 @@ public class app_frame_function_register : System.Web.UI.Page
         bool bResult = false;
         BindControl bc = new BindControl();
         HDDatabase hdb = new HDDatabase();
-        DataSet ds = new DataSet();
-
         string strSQL = bc.GetBindSql("92");
-        ds = hdb.GetDataset(strSQL);
+        DataSet ds = hdb.GetDataset(strSQL);
         if (ds != null)
             if (ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0)
             {
@@ -1050,8 +1032,7 @@ public class app_frame_function_register : System.Web.UI.Page
         try
         {
             security sec = new security();
-            bool bChangeOwner = false;
-            bChangeOwner = sec.getRightsForMRUObjects(HttpContext.Current.Request.QueryString["pgs_id"].ToString(), "change_owner");
+            bool bChangeOwner = sec.getRightsForMRUObjects(HttpContext.Current.Request.QueryString["pgs_id"].ToString(), "change_owner");
             if (!bChangeOwner)
             {
                 this.txt_p_function_register_owner_id.Enabled = false;
