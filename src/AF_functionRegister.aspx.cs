@@ -421,18 +421,15 @@ public partial class app_frame_function_register : System.Web.UI.Page
         while (rdtc.Read())
         {
             TableCell tc = new TableCell();
-            tc = new TableCell();
 
             tc.Text = rdtc["fp_name"].ToString();
 
 
             TableRow Row1 = new TableRow();
-            TableCell tc2 = new TableCell();
+            TableCell tc2 = tc;
             TableCell tc3 = new TableCell();
             TableCell tc4 = new TableCell();
 
-            tc2 = new TableCell();
-            tc2 = tc;
 
             tc3.Text = rdtc["fp_datatype"].ToString();
             tc4.Text = rdtc["fp_default"].ToString();
@@ -442,7 +439,7 @@ public partial class app_frame_function_register : System.Web.UI.Page
             dl.TemplateControl = this;
             dl.BackColor = System.Drawing.Color.White;
             dl.ForeColor = System.Drawing.Color.Black;
-            dl.BorderColor = System.Drawing.Color.FromArgb(Convert.ToInt32(0), Convert.ToInt32(0), Convert.ToInt32(0));
+            dl.BorderColor = System.Drawing.Color.FromArgb(0, 0, 0);
             dl.BorderStyle = BorderStyle.None;
             dl.Font.Name = "Verdana";
             dl.Font.Size = FontUnit.Point(7);
@@ -490,11 +487,9 @@ public partial class app_frame_function_register : System.Web.UI.Page
             TableCell tc1 = new TableCell();
             TableCell tc0 = new TableCell();
 
-            tc = new TableCell();
             tc.Text = i.ToString();
             tc1.Text = myList[i].ToString();
 
-            tc0 = new TableCell();
             tc0.Text = "0";
 
             Row1.Cells.Add(tc1);
@@ -525,10 +520,7 @@ public partial class app_frame_function_register : System.Web.UI.Page
         conn1.ConnectionString = System.Configuration.ConfigurationManager.ConnectionStrings["conn"].ConnectionString;
         conn1.Open();
 
-        String mySqlDataMethod = "";
-
-
-        mySqlDataMethod = "SELECT * FROM tfn_datamethods ";
+        String mySqlDataMethod = "SELECT * FROM tfn_datamethods ";
 
         OleDbDataAdapter loaderDataMethod = new OleDbDataAdapter(mySqlDataMethod, conn1.ConnectionString);
         System.Data.DataTable dtDataMethod = new DataTable();
@@ -548,9 +540,6 @@ public partial class app_frame_function_register : System.Web.UI.Page
 
             tc2 = new TableCell();
 
-            tc = new TableCell();
-            tc0 = new TableCell();
-
             tc.Text = rd["fp_value"].ToString();
             tc0.Width = new Unit(totalargs, UnitType.Percentage);
 
@@ -563,7 +552,7 @@ public partial class app_frame_function_register : System.Web.UI.Page
             dl.EnableViewState = false;
             dl.BackColor = System.Drawing.Color.White;
             dl.ForeColor = System.Drawing.Color.Black;
-            dl.BorderColor = System.Drawing.Color.FromArgb(Convert.ToInt32(0), Convert.ToInt32(0), Convert.ToInt32(0));
+            dl.BorderColor = System.Drawing.Color.FromArgb(0, 0, 0);
             dl.BorderStyle = BorderStyle.None;
             dl.Font.Name = "Verdana";
             dl.Font.Size = FontUnit.Point(7);
@@ -602,12 +591,11 @@ public partial class app_frame_function_register : System.Web.UI.Page
         rb.Text = "";
         rb.ID = "rdB" + count1;
         tc3.Controls.Add(rb);
-        TableCell tc2 = new TableCell();
         DropDownList dl = new DropDownList();
         dl.EnableViewState = false;
         dl.BackColor = System.Drawing.Color.White;
         dl.ForeColor = System.Drawing.Color.Black;
-        dl.BorderColor = System.Drawing.Color.FromArgb(Convert.ToInt32(0), Convert.ToInt32(0), Convert.ToInt32(0));
+        dl.BorderColor = System.Drawing.Color.FromArgb(0, 0, 0);
         dl.BorderStyle = BorderStyle.None;
         dl.Font.Name = "Verdana";
         dl.Font.Size = FontUnit.Point(7);
